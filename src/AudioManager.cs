@@ -4,23 +4,8 @@ using System.Collections.Generic;
 using DG.Tweening;
 
 //
-// Storing a two variable wrapper (Pair) to make queueing/tracking possible
+// Storing a two variable wrapper (Pair, the class in Pair.cs) to make queueing/tracking possible
 //
-struct Pair<T, U>
-{
-    /// <summary>
-    /// Pair is a struct, so items read back from the ArrayList are boxed copies; changing a field
-    /// on one does not change the stored entry.
-    /// </summary>
-    public T First;
-    public U Second;
-
-    public Pair(T first, U second)
-    {
-        this.First = first;
-        this.Second = second;
-    }
-}
 
 /// <summary>
 /// Singleton that owns every AudioSource it creates at runtime: two music sources cross-faded

@@ -16,11 +16,20 @@ public class Moss : MonoBehaviour
     private bool _Blown;
 
     private MossPiece[] _MossPieces;
+    private Vector3[] _StartPositions;
+    private Quaternion[] _StartRotations;
     private int _TotalPiecesBlown;
 
     private void Awake()
     {
         _MossPieces = GetComponentsInChildren<MossPiece>();
+        _StartPositions = new Vector3[_MossPieces.Length];
+        _StartRotations = new Quaternion[_MossPieces.Length];
+        for (int i = 0; i < _MossPieces.Length; i++)
+        {
+            _StartPositions[i] = _MossPieces[i].transform.localPosition;
+            _StartRotations[i] = _MossPieces[i].transform.localRotation;
+        }
     }
 
     private void OnEnable()
@@ -81,8 +90,18 @@ public class Moss : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Puts every piece back on the character as it started, resting until blown again.
+    /// </summary>
     public void Reset()
     {
-
+        _TotalPiecesBlown = 0;
+        for (int i = 0; i < _MossPieces.Length; i++)
+        {
+            _MossPieces[i].OnMossBlown -= OnMossPieceBlown;
+            _MossPieces[i].Blown = false;
+            _MossPieces[i].transform.localPosition = _StartPositions[i];
+            _MossPieces[i].transform.localRotation = _StartRotations[i];
+        }
     }
 }

@@ -81,6 +81,10 @@ public class MossCoveredCharacter : MonoBehaviour {
 
     private void StartGame() {
         _WasBlownAway = false;
+        // Every stage is on again and each must be blown off before the character is free.
+        _CurrentMossStage = _MossStages.Length;
+        _NumOfMossToBlow = _MossStages.Length;
+        _TotalMossBlown = 0;
     }
 
     private void Update() {
@@ -117,6 +121,9 @@ public class MossCoveredCharacter : MonoBehaviour {
 
         for(int i = 0; i < _MossStages.Length; i++) {
             _MossStages[i].Reset();
+            // Removed first so a stage left on after a blow-away is not counted twice.
+            _MossStages[i].OnMossBlown -= OnMossBlown;
+            _MossStages[i].OnMossBlown += OnMossBlown;
         }
 
         StartGame();
