@@ -20,6 +20,14 @@ public static class Play
         Kit.SetStatic(typeof(TopHUD), "OnUnPause", null);
         Random.InitState(seed);
         Scenes.RegisterAll();
+        if (scene != null) Host.LoadScene(scene);
+    }
+
+    /// <summary>Loads a scene made by the test itself, for parts that no scene of the game places.</summary>
+    public static void Start(string scene, System.Action build, int seed = 1)
+    {
+        Start(null, seed);
+        Host.RegisterScene(scene, () => { Kit.Begin(); build(); Kit.End(); });
         Host.LoadScene(scene);
     }
 
