@@ -1,0 +1,82 @@
+// WoGlo: the glow's light finds a popped-up dweller and then leads it out; when the last one has
+// left a round is counted and they hide again.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WoGloTests
+{
+    static CaveDweller[] StartCave()
+    {
+        Play.Start("WoGlo");
+        CaveDweller[] dwellers = UnityEngine.Object.FindObjectsOfType<CaveDweller>();
+        Assert.True(Play.Until(() => dwellers.All(d => Kit.Get<HidingSpot>(d, "_HidingSpot") != null), 2f));
+        return dwellers;
+    }
+
+    /// <summary>Holds the pointer over the dweller, frame by frame (the camera moves under it), until
+    /// the condition holds; then releases.</summary>
+    static bool HoldOver(CaveDweller d, Func<bool> until, float seconds)
+    {
+        Host.SetButton(true);
+        bool held = Play.Until(() => { Host.SetPointer(d.transform.position); return until(); }, seconds);
+        Host.SetButton(false);
+        Host.Step(Host.FrameLength);
+        return held;
+    }
+
+    static bool Found(CaveDweller d) { return Kit.Get<bool>(d, "_WasFound"); }
+
+    [Fact]
+    public void DwellerIsFoundAndLedOut()
+    {
+        CaveDweller[] dwellers = StartCave();
+        WoGlo woGlo = Play.Find<WoGlo>();
+        CaveDweller d = dwellers.First(c => Kit.Get<bool>(c, "_IsBlinker"));
+        bool toldFound = false;
+        CaveDweller exited = null;
+        d.OnWasFound += c => toldFound = true;
+        d.OnExitedCave += c => exited = c;
+
+        Assert.True(HoldOver(d, () => woGlo.CurrentState == WoGlo.LightState.ON && Found(d), 3f));
+        Assert.Equal(WoGlo.LightState.OFF, woGlo.CurrentState);
+        // It hops out, lands and walks into the band; then WoGlo gives it the exit on its side.
+        Assert.True(Play.Until(() => toldFound, 5f));
+        Assert.True(d.transform.position.x >= -5f && d.transform.position.x <= 3f);
+        Assert.Equal(d.transform.position.x < 0f, Kit.Get<Vector2>(d, "_Target").x < 0f);
+
+        Assert.True(HoldOver(d, () => d.CanExit, 2f));
+        Assert.True(Play.Until(() => exited == d, 10f));
+        Assert.True(Play.Logged("Playing audio clip: Exit"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void RoundIsCountedAfterTheLastOneLeaves()
+    {
+        CaveDweller[] dwellers = StartCave();
+        MidGameEffect effect = Play.Find<MidGameEffect>();
+        var left = new System.Collections.Generic.HashSet<CaveDweller>();
+        foreach (CaveDweller c in dwellers) c.OnExitedCave += x => left.Add(x);
+
+        foreach (CaveDweller d in dwellers)
+        {
+            // One found on the way to another may already be leaving, or gone.
+            if (left.Contains(d) || d.CanExit) continue;
+            // A popper is found once it shows; then led once it waits in the band.
+            Assert.True(HoldOver(d, () => Found(d), 6f));
+            Assert.True(Play.Until(() => Kit.Get<bool>(d, "_CanBeLead"), 8f));
+            Assert.True(HoldOver(d, () => d.CanExit, 2f));
+        }
+        Assert.True(Play.Until(() => left.Count == dwellers.Length, 15f));
+        Assert.True(Play.Logged("All cave dwellers have left"));
+        Assert.Equal(1, Kit.Get<int>(effect, "_RoundCount"));
+
+        // They hide again, each in its own nook.
+        Assert.True(Play.Until(() => dwellers.All(d => !Found(d) &&
+            Vector2.Distance(d.transform.position, Kit.Get<HidingSpot>(d, "_HidingSpot").PopOutPos) < 1.1f), 1f));
+        Assert.Equal(dwellers.Length, dwellers.Select(d => Kit.Get<HidingSpot>(d, "_HidingSpot")).Distinct().Count());
+        Assert.Empty(Host.Errors);
+    }
+}
