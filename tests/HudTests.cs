@@ -1,7 +1,6 @@
 // The in-game HUD: the opening tutorial pauses the game until its bubble closes, the back button
 // leaves for the menu behind the bars, and balloons pop under taps.
-// Until the real game scenes build the HUD, these tests load a test-only "TipTop" holding only a
-// camera and the HUD (registered after Play's registration); the lead will point them at a real scene.
+// They run in the Syzer scene, whose HUD plays the opening tutorial by itself.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -9,19 +8,8 @@ using Xunit;
 
 public class HudTests
 {
-    static void RegisterHudScene()
-    {
-        Host.RegisterScene("TipTop", () => { Kit.Begin(); Kit.MainCamera(); Scenes.BuildHud(true); Kit.End(); });
-    }
-
-    /// <summary>Loads the test-only scene directly, as the editor would (no screen transition).
-    /// Play.Start resets the engine; the loading scene it builds is replaced at once.</summary>
-    static void StartHudScene()
-    {
-        Play.Start("LoadingScene");
-        RegisterHudScene();
-        Host.LoadScene("TipTop");
-    }
+    /// <summary>Loads the game scene directly, as the editor would (no screen transition).</summary>
+    static void StartHudScene() { Play.Start("Syzer"); }
 
     [Fact]
     public void OpeningTutorialPausesUntilItsBubbleCloses()
@@ -52,8 +40,7 @@ public class HudTests
     {
         // ScreenTransition lives in the menu: start there and open the game through the bars.
         Play.Start("MainMenu");
-        RegisterHudScene();
-        ScreenTransition.Instance.Activate(LoadToScene.SceneName.TipTop);
+        ScreenTransition.Instance.Activate(LoadToScene.SceneName.Syzer);
         Assert.True(Play.Until(() => TopHUD.TutorialInit, 10f));
         Assert.True(Play.Until(() => !TopHUD.IsPaused, 5f));
 
@@ -61,7 +48,7 @@ public class HudTests
         Assert.True(TopHUD.IsPaused);
         Assert.True(Play.Logged("Go back to the Wishing Tree!"));
         Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "MainMenu", 10f));
-        Assert.True(Play.Logged("analytics: Duration Per Wish {Wish=TipTop"));
+        Assert.True(Play.Logged("analytics: Duration Per Wish {Wish=Syzer"));
         Assert.Empty(Host.Errors);
     }
 
