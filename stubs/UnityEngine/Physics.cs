@@ -397,6 +397,8 @@ namespace UnityEngine
                 if (s.Rank >= 0) own[s.Rank].Add(s);
                 if (!s.Trigger) solids.Add(s);
             }
+            // Still colliders come last: a body moved out of another body is never left inside one.
+            solids = solids.OrderBy(s => s.Rank < 0).ToList();
             for (int r = 0; r < own.Length; r++)
             {
                 Rigidbody2D body = moving[r];
