@@ -241,6 +241,9 @@ public class MossCoveredCharacter : MonoBehaviour {
     }
 
     public void MakeHappy() {
+        // A character already cleared of its moss has walked out by itself and is counted once.
+        if(IsFree) { return; }
+
         if(!_Animator.GetBool("ReachedSpot")) {
             _Animator.SetTrigger("CloudsBlewAway");
         }
