@@ -110,4 +110,32 @@ public class WhooshTests
         Assert.Equal(0, Kit.Get<int>(flow, "_NumOfCharactersExited"));
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void CharacterClearedOfMossWalksOutAndCountsOnce()
+    {
+        StartAfterGlum();
+        MidGameEffect midGame = Play.Find<MidGameEffect>();
+        MossCoveredCharacter nearest = Characters().OrderBy(c => Mathf.Abs(c.transform.position.x)).First();
+        float side = Mathf.Sign(nearest.transform.position.x);
+
+        // Two plain blows take both stages off: it thanks Whoosh and walks out before the clouds go.
+        Host.Tap(new Vector2(side * 3f, 0f));
+        Host.Run(1.5f);
+        Host.Tap(new Vector2(side * 3f, 0f));
+        Assert.True(Play.Until(() => !nearest.gameObject.activeSelf, 6f));
+        Assert.True(nearest.IsFree);
+
+        // The rest of the clouds: the other two walk out and the round is counted once.
+        for (int i = 0; i < 4 && Object.FindObjectsOfType<WhooshClouds>().Length > 0; i++)
+        {
+            Host.Tap(new Vector2((i % 2 == 0 ? -side : side) * 3f, 0f));
+            Host.Run(2.5f);
+        }
+        Assert.True(Play.Until(() => Kit.Get<int>(midGame, "_RoundCount") == 1, 8f));
+        Host.Run(4f);
+        Assert.Equal(1, Kit.Get<int>(midGame, "_RoundCount"));
+        Assert.Equal(3, Host.Lines.Count(l => l.Contains("character walked out")));
+        Assert.Empty(Host.Errors);
+    }
 }
