@@ -79,4 +79,32 @@ public class WoGloTests
         Assert.Equal(dwellers.Length, dwellers.Select(d => Kit.Get<HidingSpot>(d, "_HidingSpot")).Distinct().Count());
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void PoppedDownDwellerIsNotFound()
+    {
+        CaveDweller[] dwellers = StartCave();
+        CaveDweller d = dwellers.First(c => !Kit.Get<bool>(c, "_IsBlinker"));
+        Func<int> buzzes = () => Host.Lines.Count(l => l.StartsWith("vibrate"));
+
+        // The light sweeps over it while it is popped down: it buzzes, but it is not found.
+        int hiddenBuzzes = 0;
+        Host.SetButton(true);
+        Play.Until(() =>
+        {
+            Host.SetPointer(d.transform.position);
+            bool hidden = !Kit.Get<bool>(d, "_IsVisible");
+            int before = buzzes();
+            Host.Step(Host.FrameLength);
+            if (hidden && !Kit.Get<bool>(d, "_IsVisible") && buzzes() > before)
+            {
+                Assert.False(Found(d));
+                hiddenBuzzes++;
+            }
+            return hiddenBuzzes >= 5;
+        }, 10f);
+        Host.SetButton(false);
+        Assert.True(hiddenBuzzes >= 5);
+        Assert.Empty(Host.Errors);
+    }
 }
