@@ -93,17 +93,8 @@ public static partial class Scenes
         Kit.Renderer(cubiggly, 2f, 2f, 4);
         Kit.Box(cubiggly, 2f, 2f);
         Kit.Body(cubiggly, true, 0f);
-        GameObject face = Kit.Make("Face", 0f, 0.2f, -0.1f, cubiggly.transform);
-        GameObject mouth = Kit.Make("Mouth", 0f, -0.3f, 0f, face.transform);
-        Kit.Renderer(mouth, 0.6f, 0.3f, 6);
-        mouth.AddComponent<Animator>();
-        GameObject eyeLeft = Kit.Make("EyeLeft", -0.35f, 0.2f, 0f, face.transform);
-        eyeLeft.AddComponent<Animator>();
-        GameObject eyeRight = Kit.Make("EyeRight", 0.35f, 0.2f, 0f, face.transform);
-        eyeRight.AddComponent<Animator>();
-        GenericWishFace wishFace = Kit.Add<GenericWishFace>(face,
-            "_Eyes", new[] { eyeLeft, eyeRight }, "_EyesAnim", new[] { eyeLeft, eyeRight },
-            "_Mouth", mouth, "_MouthRenderer", mouth, "_MouthAnim", mouth, "_MouthTint", Color.white);
+        GenericWishFace wishFace = Kit.WishFace(cubiggly.transform, 0f, 0.2f, 6);
+        GameObject face = wishFace.gameObject;
         Kit.Add<FaceTracker>(face, "_Target", grizmo.transform,
             "_MinX", Kit.Make("FaceMinX", -0.3f, 0.2f, 0f, cubiggly.transform).transform,
             "_MaxX", Kit.Make("FaceMaxX", 0.3f, 0.2f, 0f, cubiggly.transform).transform,

@@ -34,7 +34,7 @@ public static partial class Scenes
         beam.AddComponent<Animator>().runtimeAnimatorController = beamStates;
         GameObject ground = Kit.Make("GroundParticles", 0f, -3f, 0f, syzer.transform);
         ground.AddComponent<ParticleSystem>();
-        GenericWishFace syzerFace = SyzerWishFace(syzer.transform, 0f, 0f);
+        GenericWishFace syzerFace = Kit.WishFace(syzer.transform, 0f, 0f, 6);
 
         // The snack rests at its holder's origin (the manager puts it back there after a win).
         GameObject holder = Kit.Make("SnackSpot", -1f, -2f, 0f);
@@ -58,7 +58,7 @@ public static partial class Scenes
         GameObject mouth = Kit.Make("YetiMouth", -0.5f, 0.5f, -0.1f, yeti.transform);
         GameObject request = Kit.Make("RequestBubble", -2f, 3f, -0.1f, yeti.transform);
         SpriteRenderer requestRenderer = request.AddComponent<SpriteRenderer>();
-        SyzerYeti yetiScript = Kit.Add<SyzerYeti>(yeti, "_YetiFace", SyzerWishFace(yeti.transform, -0.3f, 1.2f), "_RequestRenderer", requestRenderer);
+        SyzerYeti yetiScript = Kit.Add<SyzerYeti>(yeti, "_YetiFace", Kit.WishFace(yeti.transform, -0.3f, 1.2f, 6), "_RequestRenderer", requestRenderer);
 
         SyzerCharacter syzerScript = Kit.Add<SyzerCharacter>(syzer,
             "_GroundPart", ground, "_TipFlare", flare, "_BeamAnim", beam, "_SyzerFace", syzerFace,
@@ -70,20 +70,5 @@ public static partial class Scenes
             "_Yeti", yeti, "_YetiMouth", mouth, "_YetiScript", yetiScript,
             "_Basket", basket, "_BasketScript", basketScript,
             "_MidGameEffect", midGame);
-    }
-
-    /// <summary>A wish face: two eyes and a mouth, each with its Animator.</summary>
-    static GenericWishFace SyzerWishFace(Transform parent, float x, float y)
-    {
-        GameObject face = Kit.Make("Face", x, y, -0.2f, parent);
-        GameObject eyeLeft = Kit.Make("EyeLeft", -0.3f, 0.3f, 0f, face.transform);
-        GameObject eyeRight = Kit.Make("EyeRight", 0.3f, 0.3f, 0f, face.transform);
-        GameObject mouth = Kit.Make("Mouth", 0f, -0.3f, 0f, face.transform);
-        return Kit.Add<GenericWishFace>(face,
-            "_Eyes", new[] { eyeLeft, eyeRight },
-            "_EyesRenderer", new[] { Kit.Renderer(eyeLeft, 0.2f, 0.2f, 6), Kit.Renderer(eyeRight, 0.2f, 0.2f, 6) },
-            "_EyesAnim", new[] { eyeLeft.AddComponent<Animator>(), eyeRight.AddComponent<Animator>() },
-            "_Mouth", mouth, "_MouthRenderer", Kit.Renderer(mouth, 0.4f, 0.2f, 6), "_MouthAnim", mouth.AddComponent<Animator>(),
-            "_MouthTint", Color.white);
     }
 }

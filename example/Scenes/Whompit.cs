@@ -36,7 +36,7 @@ public static partial class Scenes
         Kit.Add<WhompitShadow>(shadow);
         WhompitFist left = WhompitFistAt(whompit.transform, "LeftFist", -0.8f);
         WhompitFist right = WhompitFistAt(whompit.transform, "RightFist", 0.8f);
-        GenericWishFace face = WhompitWishFace(whompit.transform, 0f, 0.3f);
+        GenericWishFace face = Kit.WishFace(whompit.transform, 0f, 0.3f, 12);
         Whompit whompitScript = Kit.Add<Whompit>(whompit,
             "_BodySprite", body, "_SpriteRenderer", body,
             "_LeftFist", left, "_RightFist", right, "_WhompitFace", face,
@@ -93,20 +93,6 @@ public static partial class Scenes
         return Kit.Add<WhompitFist>(fist, "_SmashHeights", heights);
     }
 
-    static GenericWishFace WhompitWishFace(Transform parent, float x, float y)
-    {
-        GameObject face = Kit.Make("Face", x, y, -0.2f, parent);
-        GameObject eyeLeft = Kit.Make("EyeLeft", -0.3f, 0.2f, 0f, face.transform);
-        GameObject eyeRight = Kit.Make("EyeRight", 0.3f, 0.2f, 0f, face.transform);
-        GameObject mouth = Kit.Make("Mouth", 0f, -0.2f, 0f, face.transform);
-        return Kit.Add<GenericWishFace>(face,
-            "_Eyes", new[] { eyeLeft, eyeRight },
-            "_EyesRenderer", new[] { Kit.Renderer(eyeLeft, 0.2f, 0.2f, 12), Kit.Renderer(eyeRight, 0.2f, 0.2f, 12) },
-            "_EyesAnim", new[] { eyeLeft.AddComponent<Animator>(), eyeRight.AddComponent<Animator>() },
-            "_Mouth", mouth, "_MouthRenderer", Kit.Renderer(mouth, 0.4f, 0.2f, 12), "_MouthAnim", mouth.AddComponent<Animator>(),
-            "_MouthTint", Color.white);
-    }
-
     /// <summary>A star above the screen at x: its Whompit trigger on itself (the star and the space
     /// above it, where Whompit is behind the star), its round and tap
     /// shapes on a "WhompitStar" child (the lasso's mark), a solid boundary near its middle that
@@ -141,7 +127,7 @@ public static partial class Scenes
         Kit.Add<Lasso>(lasso);
         lasso.SetActive(false);
 
-        GenericWishFace face = WhompitWishFace(star.transform, 0f, 0f);
+        GenericWishFace face = Kit.WishFace(star.transform, 0f, 0f, 12);
         Kit.Add<FaceTracker>(face.gameObject, "_Target", whompit,
             "_MinX", Kit.Make("FaceMinX", -0.15f, 0f, 0f, star.transform).transform,
             "_MaxX", Kit.Make("FaceMaxX", 0.15f, 0f, 0f, star.transform).transform,
