@@ -55,8 +55,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Instantiate(original, parent); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            T copy = (T)Engine.Instantiate(original, null, position, rotation);
-            return copy;
+            return (T)Engine.Instantiate(original, null, position, rotation);
         }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
@@ -190,7 +189,7 @@ namespace UnityEngine
             {
                 if (!t.gameObject.activeInHierarchy) continue;
                 T found = t.gameObject.GetComponent<T>();
-                if (found != null && !(found is Object o && o == null)) return found;
+                if (found != null) return found;
             }
             return default(T);
         }

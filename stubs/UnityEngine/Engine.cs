@@ -20,7 +20,7 @@ namespace UnityEngine
 
         static readonly List<GameObject> _Objects = new List<GameObject>();
         static readonly List<KeyValuePair<Object, float>> _DestroyQueue = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> _Methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> _Methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly List<Action> EndOfFrame = new List<Action>();
 
         internal static SceneData DontDestroyScene = new SceneData { Name = "DontDestroyOnLoad", Handle = -1 };
@@ -113,12 +113,17 @@ namespace UnityEngine
             foreach (GameObject go in built) go._PendingBuild = false;
             foreach (GameObject go in built)
             {
-                if (!go.IsAlive || !go.activeInHierarchy) continue;
-                foreach (Component c in go._Components.ToArray()) { Awake(c); Enable(c); }
+                if (go.IsAlive && go.activeInHierarchy) Activate(go);
             }
         }
 
         // ---- activation -----------------------------------------------------------------------
+
+        /// <summary>Sends Awake and OnEnable to the components of an object that has come on.</summary>
+        static void Activate(GameObject go)
+        {
+            foreach (Component c in go._Components.ToArray()) { Awake(c); Enable(c); }
+        }
 
         static void Awake(Component c)
         {
@@ -169,7 +174,7 @@ namespace UnityEngine
                 if (now == before[i] || g._PendingBuild) continue;
                 if (now)
                 {
-                    foreach (Component c in g._Components.ToArray()) { Awake(c); Enable(c); }
+                    Activate(g);
                 }
                 else
                 {
@@ -289,19 +294,10 @@ namespace UnityEngine
             if (position.HasValue) root._Transform.position = position.Value;
             if (rotation.HasValue) root._Transform.rotation = rotation.Value;
 
-            foreach (GameObject go in made)
-            {
-                go._Scene = BuildingScene ?? ActiveScene;
-                _Objects.Add(go);
-                if (BuildingScene != null) { go._PendingBuild = true; Built.Add(go); }
-            }
+            foreach (GameObject go in made) Register(go);
             if (BuildingScene == null)
             {
-                foreach (GameObject go in made)
-                {
-                    if (!go.activeInHierarchy) continue;
-                    foreach (Component c in go._Components.ToArray()) { Awake(c); Enable(c); }
-                }
+                foreach (GameObject go in made) if (go.activeInHierarchy) Activate(go);
             }
             return root;
         }
@@ -377,7 +373,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.FullName + ":" + name;
+            var key = (type, name);
             if (_Methods.TryGetValue(key, out MethodInfo found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {

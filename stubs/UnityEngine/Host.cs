@@ -63,7 +63,8 @@ namespace UnityEngine
         public static void SetPointer(Vector2 world)
         {
             Camera cam = Camera.main;
-            Input.mousePosition = cam == null ? (Vector3)world : new Vector3(cam.WorldToScreenPoint(world).x, cam.WorldToScreenPoint(world).y, 0f);
+            Vector3 screen = cam == null ? (Vector3)world : cam.WorldToScreenPoint(world);
+            Input.mousePosition = new Vector3(screen.x, screen.y, 0f);
         }
 
         public static void SetPointerScreen(Vector2 screen) { Input.mousePosition = screen; }

@@ -68,13 +68,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Loads a scene in place of all others; inside a frame it happens at the frame's end.</summary>
         public static void LoadScene(string sceneName)
         {
-            Action load = () =>
-            {
-                foreach (Engine.SceneData data in Loaded.ToArray()) Unload(data);
-                Engine.SceneData scene = Build(sceneName);
-                ChangeActive(scene);
-            };
-            if (Engine.InFrame) Engine.EndOfFrame.Add(load); else load();
+            if (Engine.InFrame) Engine.EndOfFrame.Add(() => LoadSingle(sceneName)); else LoadSingle(sceneName);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
@@ -82,15 +76,8 @@ namespace UnityEngine.SceneManagement
             AsyncOperation op = new AsyncOperation();
             op._OnActivate = () =>
             {
-                if (mode == LoadSceneMode.Single)
-                {
-                    foreach (Engine.SceneData data in Loaded.ToArray()) Unload(data);
-                    ChangeActive(Build(sceneName));
-                }
-                else
-                {
-                    Build(sceneName);
-                }
+                if (mode == LoadSceneMode.Single) LoadSingle(sceneName);
+                else Build(sceneName);
             };
             AsyncOperation.Pending.Add(op);
             return op;
@@ -112,6 +99,12 @@ namespace UnityEngine.SceneManagement
             };
             if (Engine.InFrame) Engine.EndOfFrame.Add(unload); else unload();
             return op;
+        }
+
+        static void LoadSingle(string sceneName)
+        {
+            foreach (Engine.SceneData data in Loaded.ToArray()) Unload(data);
+            ChangeActive(Build(sceneName));
         }
 
         static Engine.SceneData Build(string sceneName)
