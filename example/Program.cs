@@ -15,13 +15,15 @@ public static class Program
 
         Host.Output = Console.WriteLine;
         Scenes.RegisterAll();
-        Host.LoadScene(scene);
 
+        // A leading seed is applied before the scene loads, so the draws made while it starts are seeded too.
+        bool loaded = false;
         string line;
         while (!Host.HasQuit && (line = input.ReadLine()) != null)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
+            if (!loaded && !line.StartsWith("seed")) { Host.LoadScene(scene); loaded = true; }
             Console.WriteLine("> " + line);
             try
             {
@@ -32,6 +34,7 @@ public static class Program
                 Console.WriteLine("? " + e.Message);
             }
         }
+        if (!loaded) Host.LoadScene(scene);
         Host.Quit();
         Console.WriteLine(string.Format("[{0,7:0.00}] end, {1} script error(s)", Time.time, Host.Errors.Count));
         return Host.Errors.Count == 0 ? 0 : 1;
