@@ -241,7 +241,7 @@ public class MossCoveredCharacter : MonoBehaviour {
     }
 
     public void MakeHappy() {
-        // A character already cleared of its moss has walked out by itself and is counted once.
+        // A character already cleared of its moss walks out by itself and is counted once.
         if(IsFree) { return; }
 
         if(!_Animator.GetBool("ReachedSpot")) {
@@ -276,6 +276,12 @@ public class MossCoveredCharacter : MonoBehaviour {
     }
 
     private IEnumerator<float> StartWalkOut() {
+        // On its way out the character is neither freed again nor blown away.
+        _FinishedEnter = false;
+        for(int i = 0; i < _MossStages.Length; i++) {
+            _MossStages[i].OnMossBlown -= OnMossBlown;
+        }
+
         // Waits out the sad-to-happy clip so the character turns only after the animation has
         // played.
         yield return Timing.WaitForSeconds(_SadToHappyClip.length);

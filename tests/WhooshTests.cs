@@ -1,5 +1,6 @@
-// Whoosh: a round from Glum's fly-by to the rainbow, a plain blow taking one moss stage, and a burst
-// blowing a character away (it comes back and does not count as having left).
+// Whoosh: a round from Glum's fly-by to the rainbow, a plain blow taking one moss stage, a burst
+// blowing a character away (it comes back and does not count as having left), and a character
+// cleared of its moss that walks out and counts once.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -116,15 +117,23 @@ public class WhooshTests
     {
         StartAfterGlum();
         MidGameEffect midGame = Play.Find<MidGameEffect>();
-        MossCoveredCharacter nearest = Characters().OrderBy(c => Mathf.Abs(c.transform.position.x)).First();
-        float side = Mathf.Sign(nearest.transform.position.x);
+        // The right one stands alone on its side, so a burst there reaches only it.
+        MossCoveredCharacter lone = Characters().OrderBy(c => c.transform.position.x).Last();
+        float side = Mathf.Sign(lone.transform.position.x);
 
-        // Two plain blows take both stages off: it thanks Whoosh and walks out before the clouds go.
+        // Two plain blows take both stages off: it thanks Whoosh and walks out before the clouds go,
+        // and a burst at it on its way out does not blow it away.
         Host.Tap(new Vector2(side * 3f, 0f));
         Host.Run(1.5f);
         Host.Tap(new Vector2(side * 3f, 0f));
-        Assert.True(Play.Until(() => !nearest.gameObject.activeSelf, 6f));
-        Assert.True(nearest.IsFree);
+        Assert.True(Play.Until(() => lone.IsFree && !Play.Find<Whoosh>().IsExhaling, 3f));
+        Host.SetPointer(new Vector2(side * 3f, 0f));
+        Host.SetButton(true);
+        Host.Run(0.7f);
+        Host.SetButton(false);
+        Assert.True(Play.Until(() => !lone.gameObject.activeSelf, 6f));
+        Assert.True(Play.Logged("Whoosh bursts"));
+        Assert.False(Play.Logged("I was blown away"));
 
         // The rest of the clouds: the other two walk out and the round is counted once.
         for (int i = 0; i < 4 && Object.FindObjectsOfType<WhooshClouds>().Length > 0; i++)
