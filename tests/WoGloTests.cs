@@ -1,5 +1,5 @@
-// WoGlo: the glow's light finds a popped-up dweller and then leads it out; when the last one has
-// left a round is counted and they hide again.
+// WoGlo: the glow's light finds a popped-up dweller and then leads it out, past another found one
+// that stays in reach; when the last one has left a round is counted and they hide again.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -15,12 +15,12 @@ public class WoGloTests
         return dwellers;
     }
 
-    /// <summary>Holds the pointer over the dweller, frame by frame (the camera moves under it), until
-    /// the condition holds; then releases.</summary>
-    static bool HoldOver(CaveDweller d, Func<bool> until, float seconds)
+    /// <summary>Holds the pointer over the dweller (or beside it, by offsetX), frame by frame (the
+    /// camera moves under it), until the condition holds; then releases.</summary>
+    static bool HoldOver(CaveDweller d, Func<bool> until, float seconds, float offsetX = 0f)
     {
         Host.SetButton(true);
-        bool held = Play.Until(() => { Host.SetPointer(d.transform.position); return until(); }, seconds);
+        bool held = Play.Until(() => { Host.SetPointer(d.transform.position + Vector3.right * offsetX); return until(); }, seconds);
         Host.SetButton(false);
         Host.Step(Host.FrameLength);
         return held;
@@ -77,6 +77,37 @@ public class WoGloTests
         Assert.True(Play.Until(() => dwellers.All(d => !Found(d) &&
             Vector2.Distance(d.transform.position, Kit.Get<HidingSpot>(d, "_HidingSpot").PopOutPos) < 1.1f), 1f));
         Assert.Equal(dwellers.Length, dwellers.Select(d => Kit.Get<HidingSpot>(d, "_HidingSpot")).Distinct().Count());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void DwellerLedOutPastAnotherLeavesItInReach()
+    {
+        CaveDweller[] dwellers = StartCave();
+        var left = new System.Collections.Generic.HashSet<CaveDweller>();
+        foreach (CaveDweller c in dwellers) c.OnExitedCave += x => left.Add(x);
+
+        // Two found on the left; the one nearer the middle is led out first and walks past the other.
+        CaveDweller[] pair = dwellers.Where(d => Kit.Get<HidingSpot>(d, "_HidingSpot").PopOutPos.x < -1f).ToArray();
+        Assert.Equal(2, pair.Length);
+        foreach (CaveDweller d in pair) Assert.True(HoldOver(d, () => Found(d), 6f));
+        Assert.True(Play.Until(() => pair.All(d => Kit.Get<bool>(d, "_CanBeLead")), 8f));
+        CaveDweller first = pair.OrderBy(d => d.transform.position.x).Last();
+        CaveDweller second = pair.First(d => d != first);
+        Vector3 waiting = second.transform.position;
+        // The glow goes across high above them, then down a unit past the first on the middle's
+        // side, so its light never touches the other.
+        Vector2 above = new Vector2(first.transform.position.x + 1f, 2f);
+        Host.SetButton(true);
+        Assert.True(Play.Until(() => { Host.SetPointer(above); return Vector2.Distance(Play.Find<WoGlo>().transform.position, above) < 0.1f; }, 3f));
+        Assert.True(HoldOver(first, () => first.CanExit, 2f, 1f));
+        Assert.False(second.CanExit);
+        Assert.True(Play.Until(() => left.Contains(first), 10f));
+
+        // The other still waits where it was, so the light reaches it and leads it out too.
+        Assert.Equal(waiting.x, second.transform.position.x, 2);
+        Assert.True(HoldOver(second, () => second.CanExit, 2f));
+        Assert.True(Play.Until(() => left.Contains(second), 10f));
         Assert.Empty(Host.Errors);
     }
 

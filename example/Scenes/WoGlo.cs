@@ -7,12 +7,15 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+    const int DwellerLayer = 8;
+
     static void BuildWoGlo()
     {
         Camera cam = Kit.MainCamera();
         BuildHud();
 
-        Kit.Box(Kit.Make("Ground", 0f, -4.5f, 5f, null, "Boundary"), 50f, 1f);
+        // The ground has Unity's default friction, so a found dweller stays where it lands.
+        Kit.Box(Kit.Make("Ground", 0f, -4.5f, 5f, null, "Boundary"), 50f, 1f).sharedMaterial = new PhysicsMaterial2D();
         GameObject leftExit = Kit.Make("ExitLeft", -10.5f, 0f, 5f, null, "WoGloExitCollider");
         Kit.Box(leftExit, 1f, 12f, true);
         GameObject rightExit = Kit.Make("ExitRight", 10.5f, 0f, 5f, null, "WoGloExitCollider");
@@ -36,10 +39,14 @@ public static partial class Scenes
         }
 
         // The dwellers wait out of sight until WoGlo hides them: a light trigger and a solid body
-        // (on once found) on a kinematic body that the hop makes dynamic.
+        // (on once found) on a kinematic body that the hop makes dynamic. They share a layer that
+        // does not collide with itself (the project's 2D layer collision matrix), so a dweller led
+        // out walks through the others.
+        Physics2D.IgnoreLayerCollision(DwellerLayer, DwellerLayer);
         for (int i = 0; i < 4; i++)
         {
             GameObject dweller = Kit.Make("CaveDweller" + i, 0f, -8f, 2f);
+            dweller.layer = DwellerLayer;
             SpriteRenderer body = Kit.Renderer(dweller, 1f, 1f);
             GameObject eyes = Kit.Make("Eyes", 0f, 0.2f, -0.01f, dweller.transform);
             Kit.Renderer(eyes, 0.6f, 0.2f);

@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine: plain 2D physics. Colliders are axis-aligned boxes (a circle by
 // its box when two colliders meet, a polygon by its points' box), Rigidbody2D integrates gravity
-// and forces, and each fixed step sends the trigger and collision messages. Also the 3D colliders
-// the scripts read (enabled, bounds) and the mouse pick the engine asks for.
+// and forces, and each fixed step sends the trigger and collision messages. What Unity reads from
+// the project's settings and assets is set by the scene builders: the layer collision matrix and
+// a collider's friction (its PhysicsMaterial2D). Also the 3D colliders the scripts read (enabled,
+// bounds) and the mouse pick the engine asks for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +19,9 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
+
+        /// <summary>Plain: a collider without one has no friction.</summary>
+        public PhysicsMaterial2D sharedMaterial;
 
         /// <summary>The nearest Rigidbody2D on this object or a parent.</summary>
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
@@ -74,6 +79,12 @@ namespace UnityEngine
                 max = new Vector2(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y));
             }
         }
+    }
+
+    /// <summary>Plain: only the friction that slows a body sliding along a collider.</summary>
+    public class PhysicsMaterial2D : Object
+    {
+        public float friction = 0.4f;
     }
 
     public class BoxCollider2D : Collider2D
@@ -268,6 +279,18 @@ namespace UnityEngine
 
         public static Vector2 gravity { get { return _Gravity; } set { _Gravity = value; } }
 
+        static readonly bool[,] _IgnoredLayers = new bool[32, 32];
+
+        /// <summary>The project's layer collision matrix: colliders on two ignored layers neither push
+        /// each other nor report contacts.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            _IgnoredLayers[layer1, layer2] = ignore;
+            _IgnoredLayers[layer2, layer1] = ignore;
+        }
+
+        static bool Ignored(Shape a, Shape b) { return _IgnoredLayers[a.Col.gameObject.layer, b.Col.gameObject.layer]; }
+
         /// <summary>Live colliders within radius of the point (triggers included), by increasing z.
         /// A negative radius (a mirrored scale times a radius) counts as its size.</summary>
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
@@ -316,6 +339,7 @@ namespace UnityEngine
             public Collider2D Col;
             public Rigidbody2D Body;
             public bool Trigger, Dynamic, Sleeping;
+            public float Friction;
             public int Rank = -1;
             public Vector2 Min, Max;
         }
@@ -369,7 +393,7 @@ namespace UnityEngine
                 if (!c.enabled) continue;
                 Rigidbody2D body = c.attachedRigidbody;
                 if (body != null && !body.simulated) continue;
-                Shape s = new Shape { Col = c, Body = body, Trigger = c.isTrigger };
+                Shape s = new Shape { Col = c, Body = body, Trigger = c.isTrigger, Friction = c.sharedMaterial != null ? c.sharedMaterial.friction : 0f };
                 if (body != null)
                 {
                     s.Dynamic = body.IsDynamic;
@@ -407,7 +431,7 @@ namespace UnityEngine
                     if (mine.Trigger) continue;
                     foreach (Shape other in solids)
                     {
-                        if (other.Rank >= r || ReferenceEquals(other.Body, body)) continue;
+                        if (other.Rank >= r || ReferenceEquals(other.Body, body) || Ignored(mine, other)) continue;
                         if (mine.Max.x <= other.Min.x || other.Max.x <= mine.Min.x || mine.Max.y <= other.Min.y || other.Max.y <= mine.Min.y) continue;
                         Vector2 shift = Separation(mine, other, body);
                         body.transform.position += (Vector3)shift;
@@ -418,20 +442,22 @@ namespace UnityEngine
         }
 
         /// <summary>The move that takes overlapping box a out of box b along the axis of least
-        /// overlap; the body's speed into b along that axis is dropped.</summary>
+        /// overlap; the body's speed into b along that axis is dropped, and friction (the larger of
+        /// the two) takes up to its share of that speed off the speed along b.</summary>
         static Vector2 Separation(Shape a, Shape b, Rigidbody2D body)
         {
             float dx = Mathf.Min(a.Max.x, b.Max.x) - Mathf.Max(a.Min.x, b.Min.x);
             float dy = Mathf.Min(a.Max.y, b.Max.y) - Mathf.Max(a.Min.y, b.Min.y);
+            float friction = Mathf.Max(a.Friction, b.Friction);
             Vector2 v = body.velocity;
             if (dx < dy)
             {
                 float side = a.Min.x + a.Max.x < b.Min.x + b.Max.x ? -1f : 1f;
-                if (v.x * side < 0f) body.velocity = new Vector2(0f, v.y);
+                if (v.x * side < 0f) body.velocity = new Vector2(0f, Mathf.MoveTowards(v.y, 0f, friction * Mathf.Abs(v.x)));
                 return new Vector2(dx * side, 0f);
             }
             float up = a.Min.y + a.Max.y < b.Min.y + b.Max.y ? -1f : 1f;
-            if (v.y * up < 0f) body.velocity = new Vector2(v.x, 0f);
+            if (v.y * up < 0f) body.velocity = new Vector2(Mathf.MoveTowards(v.x, 0f, friction * Mathf.Abs(v.y)), 0f);
             return new Vector2(0f, dy * up);
         }
 
@@ -448,7 +474,7 @@ namespace UnityEngine
                 {
                     Shape b = shapes[j];
                     if (a.Body == null && b.Body == null) continue;
-                    if (ReferenceEquals(a.Body, b.Body) || a.Sleeping || b.Sleeping) continue;
+                    if (ReferenceEquals(a.Body, b.Body) || a.Sleeping || b.Sleeping || Ignored(a, b)) continue;
                     bool trigger = a.Trigger || b.Trigger;
                     // As in Unity, a collision (not a trigger) needs a dynamic body on one side.
                     if (!trigger && !a.Dynamic && !b.Dynamic) continue;
