@@ -53,9 +53,9 @@ public class AudioManager : MonoBehaviour
     [SerializeField]    [Range(0.0f, 1.0f)]
     private float _MasterVolume;
     [SerializeField]    [Range(0.0f, 1.0f)]
-    private float _SFXVolume;
+    private float _SFXVolume = MAX_VOLUME;
     [SerializeField]    [Range(0.0f, 1.0f)]
-    private float _MusicVolume;
+    private float _MusicVolume = MAX_VOLUME;
     [SerializeField]    [Range(0.0f, 1.0f)]
     private float _DialogueVolume;
 
@@ -75,6 +75,7 @@ public class AudioManager : MonoBehaviour
 
     //Dialogue
     bool _CanPlayDialogue = false;
+    bool _DialoguePaused = false;
     [SerializeField]
     AudioSource _DialogueSource = null;
     Queue<AudioClip> _DialogueQueue = null;
@@ -152,12 +153,16 @@ public class AudioManager : MonoBehaviour
             // each SFX source.
             _SFXSoruces[i].volume = sfxVol * (_MasterVolume / MAX_VOLUME);
         }
+        _SFXVolume = sfxVol * (_MasterVolume / MAX_VOLUME);
 
         //Music
-        _MusicSourceOne.volume = musicVol * (_MasterVolume / MAX_VOLUME);
+        _MusicVolume = musicVol * (_MasterVolume / MAX_VOLUME);
+        _MusicSourceOne.volume = _MusicVolume;
+        _MusicSourceTwo.volume = _MusicVolume;
 
         //Dialogue
         _DialogueVolume = dialogueVol * (_MasterVolume / MAX_VOLUME);
+        _DialogueSource.volume = _DialogueVolume;
     }
 
     ////
@@ -174,9 +179,6 @@ public class AudioManager : MonoBehaviour
 
         AudioSource freeSource = GetFreeSource();
 
-        // Playing forces volume back to 1.0, so any earlier SetVolume on this pooled source is
-        // lost.
-        freeSource.volume = 1.0f;
         freeSource.clip = clip;
         freeSource.Play();
 
@@ -200,12 +202,11 @@ public class AudioManager : MonoBehaviour
     {
         float timeDuration = startTime;
 
-        timeDuration = Mathf.Clamp01(timeDuration);
+        timeDuration = Mathf.Clamp(timeDuration, 0.0f, clip.length);
 
         AudioSource freeSource = GetFreeSource();
 
-        // The value is clamped to 0..1 and used as seconds, so a start time of 3.0 becomes 1.0
-        // second into the clip.
+        // The value is kept within the clip and used as seconds.
         freeSource.time = timeDuration;
         freeSource.clip = clip;
         freeSource.Play();
@@ -223,7 +224,6 @@ public class AudioManager : MonoBehaviour
 
         AudioSource freeSource = GetFreeSource();
 
-        freeSource.volume = 1.0f;
         freeSource.clip = clip;
 
         freeSource.PlayDelayed(delay);
@@ -235,11 +235,8 @@ public class AudioManager : MonoBehaviour
     public void PlaySFX(AudioClip clip, int startTime)
     {
         float clipLength = clip.length * 1000;
-        // This gives a fraction of the clip, not seconds: 500 ms into a 2 s clip gives 0.25, then
-        // used as 0.25 seconds.
-        float timeDuration = startTime / clipLength;
-
-        timeDuration = Mathf.Clamp01(timeDuration);
+        // Milliseconds kept within the clip, then used as seconds: 500 ms gives 0.5 seconds.
+        float timeDuration = Mathf.Clamp(startTime, 0.0f, clipLength) / 1000.0f;
 
         AudioSource freeSource = GetFreeSource();
 
@@ -459,8 +456,9 @@ public class AudioManager : MonoBehaviour
             freeSource = _SFXSoruces[0];
         }
 
-        //Reset time to start
+        //Reset time to start, and volume to the SFX volume that SetVolume last gave
         freeSource.time = 0.0f;
+        freeSource.volume = _SFXVolume;
 
         return freeSource;
     }
@@ -474,14 +472,17 @@ public class AudioManager : MonoBehaviour
     public void PlayMusic(AudioClip music, bool loop = true)
     {
         // _MusicTrack names the source playing now; the other source takes the new clip, fades in,
-        // and the old one fades out and stops, giving a FADE_TIME cross-fade.
+        // and the old one fades out and stops, giving a FADE_TIME cross-fade. An earlier cross-fade
+        // still running is killed first, so its stop cannot cut off the new track.
+        _MusicSourceOne.DOKill();
+        _MusicSourceTwo.DOKill();
         if(_MusicTrack == 1)
         {
             _MusicTrack = 2;
             _MusicSourceTwo.clip = music;
             _MusicSourceTwo.loop = loop;
             _MusicSourceTwo.Play();
-            _MusicSourceTwo.DOFade(1.0f, FADE_TIME);
+            _MusicSourceTwo.DOFade(_MusicVolume, FADE_TIME);
 
 
             _MusicSourceOne.DOFade(0.0f, FADE_TIME).OnComplete(() =>
@@ -495,7 +496,7 @@ public class AudioManager : MonoBehaviour
             _MusicSourceOne.clip = music;
             _MusicSourceOne.loop = loop;
             _MusicSourceOne.Play();
-            _MusicSourceOne.DOFade(1.0f, FADE_TIME);
+            _MusicSourceOne.DOFade(_MusicVolume, FADE_TIME);
 
 
             _MusicSourceTwo.DOFade(0.0f, FADE_TIME).OnComplete(() =>
@@ -559,8 +560,7 @@ public class AudioManager : MonoBehaviour
                 }
         }
 
-        // Playing SFX fade too, and new effects reset their own volume to 1.0 only in the PlaySFX
-        // overloads that set it.
+        // Playing SFX fade too; new effects start again at the SFX volume.
         foreach(AudioSource source in _SFXSoruces)
         {
             if(source.isPlaying)
@@ -645,6 +645,7 @@ public class AudioManager : MonoBehaviour
     {
         _DialogueSource.Stop();
         _CanPlayDialogue = false;
+        _DialoguePaused = false;
     }
 
     public void KillDialogue()
@@ -654,17 +655,20 @@ public class AudioManager : MonoBehaviour
         ClearDialogue();
 
         _CanPlayDialogue = false;
+        _DialoguePaused = false;
         _DialogueCallback = null;
     }
 
     public void PauseDialogue()
     {
         _DialogueSource.Pause();
+        _DialoguePaused = true;
     }
 
     public void ResumeDialogue()
     {
         _DialogueSource.UnPause();
+        _DialoguePaused = false;
     }
 
     void PlayDialogue()
@@ -687,6 +691,12 @@ public class AudioManager : MonoBehaviour
 
     void DialogueCheck()
     {
+        // A paused clip is not playing, but it is not done either
+        if(_DialoguePaused)
+        {
+            return;
+        }
+
         if(_CanPlayDialogue)
         {
             PlayDialogue();

@@ -22,7 +22,44 @@ public class SharedPartsTests
         Assert.False(Source("_MusicSourceTwo").isPlaying);
         Assert.Equal("Second", Source("_MusicSourceOne").clip.name);
         Assert.Equal(1f, Source("_MusicSourceOne").volume, 3);
+
+        // A second change within the fade time: the first fade-out must not stop the new track.
+        AudioManager.Instance.PlayMusic(Kit.Clip("Third", 30f));
+        Host.Run(0.2f);
+        AudioManager.Instance.PlayMusic(Kit.Clip("Fourth", 30f));
+        Host.Run(1.5f);
+        Assert.Equal("Fourth", Source("_MusicSourceOne").clip.name);
+        Assert.True(Source("_MusicSourceOne").isPlaying);
+        Assert.Equal(1f, Source("_MusicSourceOne").volume, 3);
+        Assert.False(Source("_MusicSourceTwo").isPlaying);
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void VolumesAndStartTimesHoldForEverySource()
+    {
+        Play.Start("Audio", () => Kit.MainCamera());
+        AudioManager.Instance.SetVolume(0.5f, 0.8f, 0.6f, 1f);
+        Assert.Equal(0.5f, Source("_DialogueSource").volume, 3);
+        Assert.Equal(0.3f, Source("_MusicSourceTwo").volume, 3);
+        AudioManager.Instance.PlayMusic(Kit.Clip("Music", 30f));
+        Host.Run(1f);
+        Assert.Equal(0.3f, Source("_MusicSourceTwo").volume, 3);
+
+        AudioSource[] pool = Kit.Get<AudioSource[]>(AudioManager.Instance, "_SFXSoruces");
+        AudioClip faded = Kit.Clip("Faded", 5f);
+        AudioManager.Instance.PlaySFX(faded);
+        AudioManager.Instance.PlaySFX(Kit.Clip("Seconds", 5f), 2.5f);
+        AudioManager.Instance.PlaySFX(Kit.Clip("Millis", 2f), 700);
+        Assert.Equal(0.4f, pool[0].volume, 3);
+        Assert.Equal(2.5f, pool[1].time, 3);
+        Assert.Equal(0.7f, pool[2].time, 3);
+
+        AudioManager.Instance.FadeSFX(faded);
+        Host.Run(0.5f);
+        AudioManager.Instance.PlaySFX(Kit.Clip("After", 1f), () => { });
+        Assert.Equal("After", pool[0].clip.name);
+        Assert.Equal(0.4f, pool[0].volume, 3);
     }
 
     [Fact]
@@ -32,7 +69,14 @@ public class SharedPartsTests
         int calls = 0;
         AudioManager.Instance.QueueDialogue(Kit.Clip("LineOne", 1f), Kit.Clip("LineTwo", 1f));
         AudioManager.Instance.StartDialogue(() => calls++);
-        Host.Run(1.5f);
+        Host.Run(0.5f);
+        AudioManager.Instance.PauseAll();
+        Host.Run(2f);
+        Assert.Equal("LineOne", Source("_DialogueSource").clip.name);
+        Assert.Equal(0, calls);
+
+        AudioManager.Instance.ResumeAll();
+        Host.Run(1f);
         Assert.Equal("LineTwo", Source("_DialogueSource").clip.name);
         Assert.Equal(0, calls);
 
