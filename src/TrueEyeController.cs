@@ -79,11 +79,10 @@ public class TrueEyeController : MonoBehaviour
             Vector3 targetPos = _TouchLocation;
 
             Vector3 newEyePos = _EyesOrigin[i];
-            // The offset is measured from the eye's current position, not its origin, so it
-            // changes each time the eye moves; each array needs at least as many entries as there
-            // are eyes.
-            newEyePos.x = (targetPos.x - _Eyes[i].transform.position.x) * _HMaxDis[i] + _HPadding[i];
-            newEyePos.y = (targetPos.y - _Eyes[i].transform.position.y) * _VMaxDis[i] + _VPadding[i];
+            // The offset is measured from the eye's origin, so the same touch always gives the
+            // same eye position; each array needs at least as many entries as there are eyes.
+            newEyePos.x = (targetPos.x - _EyesOrigin[i].x) * _HMaxDis[i] + _HPadding[i];
+            newEyePos.y = (targetPos.y - _EyesOrigin[i].y) * _VMaxDis[i] + _VPadding[i];
             _Eyes[i].transform.position = newEyePos;
         }
     }

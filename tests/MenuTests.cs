@@ -18,6 +18,22 @@ public class MenuTests
     }
 
     [Fact]
+    public void EyesHoldStillWhileThePointerDoes()
+    {
+        Play.Start("MainMenu");
+        Host.Run(4f);
+        Transform eye = GameObject.Find("EyeLeft").transform;
+        Vector3 origin = eye.position;
+
+        Host.SetPointer(new Vector2(5f, 3f));
+        Host.SetButton(true);
+        Host.Run(0.5f);
+        Assert.Equal(origin.x + 0.03f * (5f - origin.x), eye.position.x, 4);
+        Assert.Equal(origin.y + 0.03f * (3f - origin.y), eye.position.y, 4);
+        Host.SetButton(false);
+    }
+
+    [Fact]
     public void AwakeWishLoadsItsScene()
     {
         Play.Start("MainMenu");
