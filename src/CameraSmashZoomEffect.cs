@@ -26,6 +26,7 @@ public class CameraSmashZoomEffect : MonoBehaviour
         if(!_IsPlaying)
         {
             _IsPlaying = true;
+            _OriginalPosition = transform.position;
             Timing.RunCoroutine(ZoomInOutQuickly());
         }
     }
@@ -43,10 +44,10 @@ public class CameraSmashZoomEffect : MonoBehaviour
         {
             _Cam.orthographicSize -= 0.01f;
             Vector3 rand = Random.insideUnitSphere * randRadius;
-            rand.z = transform.position.z;
-            // The shake centres on the world origin in X and Y, not the starting position; the
-            // start is restored only when the zoom ends.
-            transform.position = rand;
+            rand.z = 0.0f;
+            // The shake centres on the position the camera had when the zoom began, and that
+            // position is restored when the zoom ends.
+            transform.position = _OriginalPosition + rand;
             randRadius *= damping;
             yield return 0.0f;
         }
@@ -55,8 +56,8 @@ public class CameraSmashZoomEffect : MonoBehaviour
         {
             _Cam.orthographicSize += 0.01f;
             Vector3 rand = Random.insideUnitSphere * randRadius;
-            rand.z = transform.position.z;
-            transform.position = rand;
+            rand.z = 0.0f;
+            transform.position = _OriginalPosition + rand;
             randRadius *= damping;
             yield return 0.0f;
         }

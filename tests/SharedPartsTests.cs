@@ -106,6 +106,19 @@ public class SharedPartsTests
     }
 
     [Fact]
+    public void SmashZoomShakesAroundWhereTheCameraStands()
+    {
+        Camera cam = null;
+        Play.Start("Zoom", () => { cam = Kit.MainCamera(5f, 3f, 2f); Kit.Add<CameraSmashZoomEffect>(cam.gameObject, "_TargetOrtho", 4.8f); });
+        cam.GetComponent<CameraSmashZoomEffect>().SmashZoom();
+        Host.Run(0.2f);
+        Assert.True(Vector2.Distance(cam.transform.position, new Vector2(3f, 2f)) < 0.5f);
+        Assert.True(Play.Until(() => cam.orthographicSize >= 5f, 2f));
+        Host.Step(Host.FrameLength);
+        Assert.Equal(new Vector3(3f, 2f, -10f), cam.transform.position);
+    }
+
+    [Fact]
     public void SessionDurationLeavesOutTimePaused()
     {
         Play.Start("Whompit", () => { Kit.MainCamera(); Kit.Add<SessionTimer>(Kit.Make("Timer"), "_Scene", LoadToScene.SceneName.Whompit); });
