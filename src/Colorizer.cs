@@ -34,10 +34,10 @@ public class Colorizer : MonoBehaviour
         foreach (Renderer render in renders)
         {
             Material mat = render.sharedMaterial;
-            if (UseInstanceWhenNotEditorMode)
+            if (UseInstanceWhenNotEditorMode && Application.isPlaying)
             {
                 // Reading material gives this renderer its own copy, leaving the shared material
-                // asset unchanged.
+                // asset unchanged; in the editor the shared material is tinted, so no copies leak.
                 mat = render.material;
             }
             if (mat == null || !mat.HasProperty("_TintColor"))

@@ -245,8 +245,8 @@ public class IntroSceneController : MonoBehaviour
     {
         _FlyInComplete = true;
 
-        // Waits only while normalizedTime is already at or past 1.
-        while (_TrueFlyByAnim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f) { yield return null; }
+        // Waits until the fly-by clip has played to its end.
+        while (_TrueFlyByAnim.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) { yield return null; }
 
         _FlyByComplete = true;
 

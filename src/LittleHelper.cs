@@ -84,8 +84,7 @@ public class LittleHelper : MonoBehaviour {
                 Debug.Log("MAKE A NEW MESS!");
                 _CurrentMess.GenerateRandomBlob(true);
                 Vector2 torque = new Vector2(Random.Range(-0.1f, 0.1f), 0.0f);
-                // The force position is in screen pixels, not world units.
-                _Body.AddForceAtPosition(torque, Input.mousePosition);
+                _Body.AddForceAtPosition(torque, mousePos2D);
             }
         }
     }
