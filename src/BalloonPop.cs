@@ -131,6 +131,8 @@ public class BalloonPop : MonoBehaviour
 
     void FadePop(GameObject popToFade)
     {
+        // A reused sprite may still be fading from an earlier pop; that fade must not hide it.
+        popToFade.GetComponent<SpriteRenderer>().DOKill();
         popToFade.GetComponent<SpriteRenderer>().DOFade(0.0f, 0.6f).OnComplete(() =>
             {
                 popToFade.SetActive(false);

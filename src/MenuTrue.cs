@@ -203,11 +203,15 @@ public class MenuTrue : MonoBehaviour
         SetMouth(true, true);
         SetMouthAnim(true);
 
-        // Subscribes to a static event; the handler is never removed here, so it stays attached
-        // after this object is destroyed.
+        // Subscribes to a static event; OnDestroy removes the handler.
         DormantWish.Activated += Activity;
 
         _BlinkTimer = new Timer(Random.Range(MIN_BLINK_TIME, MAX_BLINK_TIME));
+    }
+
+    void OnDestroy()
+    {
+        DormantWish.Activated -= Activity;
     }
 
     // Update is called once per frame

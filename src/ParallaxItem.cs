@@ -26,10 +26,12 @@ public class ParallaxItem : MonoBehaviour {
 	void Update() {
 		transform.Translate(_Speed * Time.deltaTime, 0, 0);
 		// Wraps the sprite once its left edge has passed the right screen bound, placing its right
-		// edge just past the left bound. Only the right edge is checked, so items moving left
-		// never wrap.
+		// edge just past the left bound; items moving left wrap the other way round.
 		if(transform.position.x - _Sprite.sprite.bounds.size.x * 0.5f * _Sprite.transform.localScale.x > Utilities.ScreenBoundX) {
 			transform.position = new Vector3(-Utilities.ScreenBoundX - _Sprite.sprite.bounds.size.x * 0.5f * _Sprite.transform.localScale.x, transform.position.y, transform.position.z);
+		}
+		else if(transform.position.x + _Sprite.sprite.bounds.size.x * 0.5f * _Sprite.transform.localScale.x < -Utilities.ScreenBoundX) {
+			transform.position = new Vector3(Utilities.ScreenBoundX + _Sprite.sprite.bounds.size.x * 0.5f * _Sprite.transform.localScale.x, transform.position.y, transform.position.z);
 		}
 	}
 }
