@@ -381,6 +381,10 @@ public class CaveDweller : MonoBehaviour
         _Animator.SetBool("IsWalking", false);
         // Kills the exit tween here, as FinishedExit runs inside its own OnComplete.
         _ExitTween.Kill();
+        // Stops the self-rescheduling wave, so it neither waves while hidden nor runs twice when
+        // the creature is hidden again as a blinker.
+        Timing.KillCoroutines(_WaveRoutine);
+        _WaveRoutine = null;
         _LightCollider.enabled = true;
         _MainBodyCollider.enabled = false;
         _Body.isKinematic = true;
@@ -421,8 +425,8 @@ public class CaveDweller : MonoBehaviour
         // Waits 6 to 9 whole seconds; the int overload excludes 10.
         yield return Timing.WaitForSeconds(Random.Range(6, 10));
         _Animator.SetTrigger("DoWave");
-        // Reschedules itself and keeps the newest handle in _WaveRoutine so the found path can
-        // kill the current cycle.
+        // Reschedules itself and keeps the newest handle in _WaveRoutine so the found path and
+        // Reset can kill the current cycle.
         _WaveRoutine = WaveTimer();
         Timing.RunCoroutine(_WaveRoutine);
     }

@@ -49,6 +49,12 @@ public class WoGloTests
         Assert.True(HoldOver(d, () => d.CanExit, 2f));
         Assert.True(Play.Until(() => exited == d, 10f));
         Assert.True(Play.Logged("Playing audio clip: Exit"));
+
+        // Reset for reuse, it waves no more while it waits to hide again.
+        Animator animator = d.GetComponent<Animator>();
+        animator.ResetTrigger("DoWave");
+        Host.Run(10f);
+        Assert.DoesNotContain("DoWave", Kit.Get<System.Collections.Generic.HashSet<string>>(animator, "_Triggers"));
         Assert.Empty(Host.Errors);
     }
 
