@@ -314,8 +314,8 @@ public class CaveDweller : MonoBehaviour
                 _Animator.SetBool("IsWalking", false);
             }
             // Speed ramps up by _Acceleration per second to _MaxSpeed, e.g. 2 per second reaches 8
-            // after 4 s.
-            transform.position = Vector2.MoveTowards(transform.position, _Target, _Speed * Time.deltaTime);
+            // after 4 s. The walk keeps the z it was given when found.
+            transform.position = Vector3.MoveTowards(transform.position, new Vector3(_Target.x, _Target.y, transform.position.z), _Speed * Time.deltaTime);
         }
 
         // Hiding sound repeats every 10..28 s until found; the timer is given a new random length
