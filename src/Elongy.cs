@@ -110,8 +110,8 @@ public class Elongy : MonoBehaviour {
         }
 
         fromPoint = _Face.transform.localPosition;
-        // Uses the right cheek's y for the left end, which matches the first half's start.
-        toPoint = new Vector3(_LeftCheek.localPosition.x, _RightCheek.localPosition.y + -0.03f, 0);
+        // The curve ends 0.03 below the left cheek.
+        toPoint = new Vector3(_LeftCheek.localPosition.x, _LeftCheek.localPosition.y + -0.03f, 0);
         distanceX = Mathf.Abs(fromPoint.x - toPoint.x);
         distanceY = Mathf.Abs(fromPoint.y - toPoint.y);
 
