@@ -31,7 +31,8 @@ public class ElongyCamera : MonoBehaviour {
     public event FinishedZoom OnFinishedZoom;
 
     public bool IsZoomedOut {
-        // Exact float compare, which holds only if the size was set to that value exactly.
+        // Exact float compare, which holds only if the size was set to that value exactly (the
+        // zooms end on their level's size).
         get { return _ThisCamera.orthographicSize == _MaxZoomOut; }
     }
 
@@ -95,8 +96,8 @@ public class ElongyCamera : MonoBehaviour {
     }
 
     private IEnumerator<float> ZoomIn() {
-        // One step per frame, so duration depends on frame rate, and the last step may pass the
-        // target by up to 0.015.
+        // One step per frame, so duration depends on frame rate; the last step may pass the target
+        // by up to 0.015, so size and y are set to the level's at the end.
         while (_ThisCamera.orthographicSize > _ZoomInLevels[_CurrentZoomLevel]) {
             // Waits here while paused so the zoom resumes where it stopped.
             while (TopHUD.IsPaused) {
@@ -106,6 +107,8 @@ public class ElongyCamera : MonoBehaviour {
             transform.Translate(0, -_YFactor, 0);
             yield return 0;
         }
+        _ThisCamera.orthographicSize = _ZoomInLevels[_CurrentZoomLevel];
+        transform.position = new Vector3(transform.position.x, _LevelYPositions[_CurrentZoomLevel], transform.position.z);
 
         if (OnZoomedIn != null) {
             OnZoomedIn();
@@ -125,7 +128,7 @@ public class ElongyCamera : MonoBehaviour {
 
     private IEnumerator<float> ZoomOut() {
         // Stops when size is at or past the target, so a level that is not larger than the last
-        // ends at once.
+        // ends at once; size and y are then set to the level's, as the last step may pass it.
         while (_ThisCamera.orthographicSize < _ZoomInLevels[_CurrentZoomLevel]) {
             while (TopHUD.IsPaused) {
                 yield return 0;
@@ -134,6 +137,8 @@ public class ElongyCamera : MonoBehaviour {
             transform.Translate(0, _YFactor, 0);
             yield return 0;
         }
+        _ThisCamera.orthographicSize = _ZoomInLevels[_CurrentZoomLevel];
+        transform.position = new Vector3(transform.position.x, _LevelYPositions[_CurrentZoomLevel], transform.position.z);
 
         if (OnZoomedOut != null) {
             OnZoomedOut();
