@@ -50,6 +50,9 @@ public class SyzerCharacter : MonoBehaviour
     void OnDestroy()
     {
         SwipeGesture.OnSwiped -= OnSwiped;
+        // The idle bob loops forever and the flare is never auto-killed, so both are killed here.
+        _IdleMoveSeq.Kill();
+        _FlarePulseSeq.Kill();
     }
 
     private enum SyzerState
@@ -263,10 +266,9 @@ public class SyzerCharacter : MonoBehaviour
                     {
                         //rotate bolts
                         float mousePosY = Camera.main.ScreenToWorldPoint(Input.mousePosition).y - transform.position.y;
-                        // The y offset is relative to the character, while boltsBox still includes
-                        // transform.position.y, so the split point between "rotate" and "zap"
-                        // moves with the character's height.
-                        float boltsBox = transform.position.y + 1.5f;
+                        // The y offset and boltsBox are both relative to the character, so the
+                        // split point between "rotate" and "zap" moves with the character's height.
+                        float boltsBox = 1.5f;
 
                         Debug.Log(mousePosY + " > " + boltsBox);
 
