@@ -127,13 +127,16 @@ public class CuBiggly : SquishyObject
 
 	void OnTriggerEnter2D(Collider2D other)
 	{
-		// Contacts during a tap-driven move are ignored, so passing bulbs don't cut the move
-		// short.
+		if (other.CompareTag("Lightbulb"))
+		{
+			_CurrentLightbulb = other.GetComponent<Lightbulb>();
+		}
+		// A tap-driven move only notes the bulbs it meets and does not snap to them, so passing
+		// bulbs don't cut the move short.
 		if (!_IsAutoMoving && other.CompareTag("Lightbulb"))
 		{
 			// Ending the drag stops drag input from fighting the snap tween.
 			_MouseDown = false;
-			_CurrentLightbulb = other.GetComponent<Lightbulb>();
 			Vector3 newPos = transform.position;
 			newPos.x = other.transform.position.x;
 

@@ -1,5 +1,6 @@
 // CuBiggly: a good round (CuBiggly under the visitor's bulb: ride up, crystals leave, a round counted,
-// new colours), a miss (belly-flop, walk out, same colours next round), and the colour choice.
+// new colours), CuBiggly slid by a tap onto the visitor's bulb showing its colour, a miss (belly-flop,
+// walk out, same colours next round), and the colour choice.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -48,6 +49,31 @@ public class CuBigglyTests
 
         Assert.True(Play.Until(() => !BulbColors().SequenceEqual(before), 3f));
         Assert.NotNull(Wanted(character));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TapSlidesCuBigglyOntoTheWantedBulbFromAnother()
+    {
+        Play.Start("CuBiggly", 3);
+        CuBigglyCharacter character = Play.Find<CuBigglyCharacter>();
+        CuBiggly cubiggly = Play.Find<CuBiggly>();
+
+        // CuBiggly is dragged under another bulb, then a tap slides it back under the wanted one:
+        // it rests on that bulb and shows the visitor's colour.
+        Assert.True(Play.Until(() => Wanted(character) != null, 3f));
+        Lightbulb wanted = Wanted(character);
+        Lightbulb other = Bulbs().First(b => b != wanted);
+        Commands.Run("press @CuBiggly");
+        Commands.Run("drag " + other.transform.position.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " -3.3 0.5");
+        Commands.Run("release");
+        Host.Run(1f);
+        Assert.Equal(other.transform.position.x, cubiggly.transform.position.x, 2);
+        Assert.False(cubiggly.CheckColor(character.Color));
+        Host.Tap(wanted.Tap.transform.position);
+        Host.Run(1f);
+        Assert.Equal(wanted.transform.position.x, cubiggly.transform.position.x, 2);
+        Assert.True(cubiggly.CheckColor(character.Color));
         Assert.Empty(Host.Errors);
     }
 
