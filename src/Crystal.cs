@@ -71,7 +71,7 @@ public class Crystal : MonoBehaviour
 		AudioManager.Instance.PlaySFX (_TouchSFX);
 		// x is in [-1, 1] and y in [0, 1], so the random push never points downward.
 		var randomForce = new Vector2(Random.Range(-1f, 1f), Random.Range(0f, 1f));
-		_Body.AddForceAtPosition(randomForce, Input.mousePosition);
+		_Body.AddForceAtPosition(randomForce, Camera.main.ScreenToWorldPoint(Input.mousePosition));
 		_ParticleFX.Play();
 		var main = _ParticleFX.main;
 		// Sparkles stop after 7.5% of the system's duration; a 2 s duration gives 0.15 s.
