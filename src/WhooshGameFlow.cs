@@ -176,13 +176,15 @@ public class WhooshGameFlow : MonoBehaviour {
 			_NonGeneratedClouds[i].Reset(WhooshClouds.Direction.NONE, WhooshClouds.Size.MAX);
 			_NonGeneratedClouds[i].gameObject.SetActive(true);
 			_NonGeneratedClouds[i].FlyIn(time);
-			// The handler is removed again in OnCloudBlownAway, so fixed clouds reused every round
-			// are not subscribed twice.
+			// Removed first, as OnCloudBlownAway removes it only from a blown cloud, so a fixed cloud
+			// left unblown last round is not subscribed twice.
+			_NonGeneratedClouds[i].OnWasBlown -= OnCloudBlownAway;
 			_NonGeneratedClouds[i].OnWasBlown += OnCloudBlownAway;
 		}
-		// This count must include both reused and new clouds, because round completion compares
-		// the blown count against it.
+		// This count must include both reused and new clouds, and clouds left unblown last round,
+		// because round completion compares the blown count, counted from zero, against it.
 		_TotalNumberOfClouds = _LeftClouds.Count + _RightClouds.Count + _TopClouds.Count + _NonGeneratedClouds.Length;
+		_NumberOfCloudsBlown = 0;
 
 		_Rainbow.DOFade(0f, time);
 		_RainbowBob.Stop();

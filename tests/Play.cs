@@ -1,5 +1,6 @@
 // Test helpers: every test starts from a torn-down engine with the example's scene builders, a
-// seeded Random and no pause left over; the engine is one static world, so tests run one at a time.
+// seeded Random, the usual screen and no pause left over; the engine is one static world, so tests
+// run one at a time.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,6 +14,7 @@ public static class Play
     {
         Host.Reset();
         Host.Output = null;
+        Host.SetScreen(1920, 1080);
         Kit.SetStatic(typeof(LoadToScene), "_IsLoading", false);
         Kit.SetStatic(typeof(TopHUD), "_IsPaused", false);
         Kit.SetStatic(typeof(TopHUD), "_TutStarted", false);

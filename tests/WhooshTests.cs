@@ -1,6 +1,6 @@
 // Whoosh: a round from Glum's fly-by to the rainbow, a plain blow taking one moss stage, a burst
-// blowing a character away (it comes back and does not count as having left), and a character
-// cleared of its moss that walks out and counts once.
+// blowing a character away (it comes back and does not count as having left), a character
+// cleared of its moss that walks out and counts once, and a round ended with clouds left over.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -145,6 +145,38 @@ public class WhooshTests
         Host.Run(4f);
         Assert.Equal(1, Kit.Get<int>(midGame, "_RoundCount"));
         Assert.Equal(3, Host.Lines.Count(l => l.Contains("character walked out")));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void RoundEndedWithCloudsLeftCountsTheNextRoundsCloudsFromZero()
+    {
+        // On a wide screen a blow stopped at a character leaves the farthest clouds where they are.
+        Play.Start("Whoosh");
+        Host.SetScreen(2400, 1080);
+        MidGameEffect midGame = Play.Find<MidGameEffect>();
+        SpriteRenderer rainbow = Kit.Get<SpriteRenderer>(Play.Find<WhooshGameFlow>(), "_Rainbow");
+        bool flownBy = false;
+        Play.Find<GloomyGlum>().OnFinishedFlyBy += () => flownBy = true;
+        Assert.True(Play.Until(() => flownBy, 20f));
+
+        // Blows at the characters still mossy until all three have walked out, clouds left over.
+        for (int i = 0; i < 12 && Kit.Get<int>(midGame, "_RoundCount") == 0; i++)
+        {
+            MossCoveredCharacter mossy = Characters().FirstOrDefault(c => !c.IsFree);
+            Host.Tap(new Vector2((mossy == null ? 1f : Mathf.Sign(mossy.transform.position.x)) * 3f, 0f));
+            Host.Run(1.6f);
+        }
+        Assert.True(Play.Until(() => Kit.Get<int>(midGame, "_RoundCount") == 1, 4f));
+        Assert.NotEmpty(Object.FindObjectsOfType<WhooshClouds>());
+
+        // The next round: a blow to one side leaves clouds, and the rainbow does not come yet.
+        flownBy = false;
+        Assert.True(Play.Until(() => flownBy, 20f));
+        Host.Tap(new Vector2(-3f, 0f));
+        Host.Run(3f);
+        Assert.NotEmpty(Object.FindObjectsOfType<WhooshClouds>());
+        Assert.Equal(0f, rainbow.color.a, 2);
         Assert.Empty(Host.Errors);
     }
 }
