@@ -96,10 +96,11 @@ public class MossCoveredCharacter : MonoBehaviour {
 
         if(_WasBlownAway) {
             // Blown away only once the whole sprite has cleared either screen edge, so the
-            // walk-out event fires after it is out of view, not when its centre crosses.
+            // walk-out event fires once, after it is out of view, not when its centre crosses.
             if(transform.position.x - _SpriteRenderer.sprite.bounds.size.x * 0.5f > Utilities.ScreenBoundX 
                 || transform.position.x + _SpriteRenderer.sprite.bounds.size.x * 0.5f < -Utilities.ScreenBoundX) {
                 Debug.Log("I was blown away");
+                _WasBlownAway = false;
                 _ShouldGetBlownAway = false;
                 if(OnWalkedOut != null) { OnWalkedOut(true, this); }
                 _FinishedEnter = false;
