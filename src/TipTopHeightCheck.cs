@@ -12,7 +12,7 @@ public class TipTopHeightCheck : MonoBehaviour
     private Rigidbody2D _Body;
     private Collider2D _ColliderToCheck;
     private float _CheckTime;
-    private float _TotalCheckTime;
+    private float _TotalCheckTime = 0.5f;
     private TipTop _CollidingTiptop;
     [SerializeField]
     private GameObject _DottedLine;
@@ -58,8 +58,7 @@ public class TipTopHeightCheck : MonoBehaviour
         if (_IsTiming && !TopHUD.IsPaused)
         {
             _CheckTime += Time.deltaTime;
-            // _TotalCheckTime is never assigned here, so it stays 0 and the first Update after a
-            // touch counts as reached.
+            // The piece has to stay in the trigger, stable, for the whole check time.
             if(_CheckTime >= _TotalCheckTime)
             {
                 _WasReached = true;

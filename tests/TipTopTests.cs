@@ -1,5 +1,6 @@
 // TipTop: a round runs from the master's first throw to the character leaving and the next one
-// coming, and a piece counts as stacked only when it rests on a stacked piece (or the floor).
+// coming (the height counts once a piece has held still at the line), and a piece counts as stacked
+// only when it rests on a stacked piece (or the floor).
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -57,7 +58,11 @@ public class TipTopTests
         // The height line went to the first character's top.
         Assert.Equal(characters[0].Top, Play.Find<TipTopHeightCheck>().transform.position.y, 3);
 
-        // The child stacks pieces at x = 2, one on another, until the stack reaches the line.
+        // The child stacks pieces at x = 2, one on another, until the stack reaches the line; it
+        // counts once the top piece has held still there for the check time.
+        float touchedAt = -1f, reachedAt = -1f;
+        Host.Output = l => { if (touchedAt < 0f && l.Contains("_ReachedSFX")) touchedAt = Time.time; };
+        Play.Find<TipTopHeightCheck>().OnWasReached += () => reachedAt = Time.time;
         for (int i = 0; i < 6 && !Play.Logged("YOU DID IT"); i++)
         {
             TipTop piece = Pieces().Where(p => p.transform.position.x < 0f).OrderByDescending(p => p.transform.position.y).First();
@@ -67,6 +72,7 @@ public class TipTopTests
             Host.Run(1.5f);
         }
         Assert.True(Play.Logged("YOU DID IT"));
+        Assert.InRange(reachedAt - touchedAt, 0.45f, 0.6f);
         Assert.Equal(-1, Kit.Get<SpriteRenderer>(characters[0], "_DownEyes").sortingOrder);
 
         // Input is blocked while the character jumps and walks out: a tap on a piece does nothing.
