@@ -107,6 +107,10 @@ public class WhompitFist : MonoBehaviour
             yield return null;
         }
 
+        // Saved before the climb starts: it runs at once up to its first frame and may already
+        // change the level.
+        var smashLevel = _CurrentSmashLevel;
+
         _BringFistBack = null;
         // The handle is kept so Reset can stop the climb partway.
         _BringFistBack = BringFistBack();
@@ -122,15 +126,15 @@ public class WhompitFist : MonoBehaviour
             var ice = colliders[i].GetComponent<IceSection>();
             if (ice != null)
             {
-                // Every ice piece under the fist is hit with the level that was current when the
-                // smash started, before the climb changes it.
-                ice.HitSoftly(_CurrentSmashLevel);
+                // Every ice piece under the fist is hit with the level this smash came down from,
+                // not the one the climb changes it to.
+                ice.HitSoftly(smashLevel);
             }
         }
 
         //#SFX 
         float smashVol;
-        switch (_CurrentSmashLevel)
+        switch (smashLevel)
         {
             case WhompitFist.SmashLevel.LEVEL1:
                 smashVol = 0.5f;

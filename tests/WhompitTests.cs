@@ -1,5 +1,6 @@
 // Whompit: a round from the stars dropping in to the stars drifting away, the fists' smash level
-// following the drag speed, and a star holding up Whompit's landing point.
+// following the drag speed (a smash hits at the level it came down from), and a star holding up
+// Whompit's landing point.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -142,6 +143,43 @@ public class WhompitTests
         Assert.True(Play.Logged("log: WHOMP"));
         float bottom = whompit.GetComponent<Collider2D>().bounds.min.y;
         Assert.InRange(bottom, boundary.position.y - 0.05f, boundary.position.y + 0.2f);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SmashHitsWithTheLevelItCameDownFrom()
+    {
+        StartRound();
+        Whompit whompit = Play.Find<Whompit>();
+        WhompitFist left = whompit.LeftFist;
+        IceSection[] ice = Object.FindObjectsOfType<IceSection>();
+        int Health() { return ice.Sum(i => Kit.Get<int>(i, "_Health")); }
+
+        // Taken down onto the ice and let go, then pressed again and held still: the left fist hits
+        // at once at the first level.
+        Commands.Run("press @Whompit");
+        Commands.Run("drag " + whompit.transform.position.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " -2.75 0.5");
+        Commands.Run("release");
+        int before = Health();
+        Commands.Run("press @Whompit");
+        Host.Run(0.2f);
+        int firstLevelDamage = before - Health();
+        Assert.True(firstLevelDamage > 0);
+
+        // While the left fist comes down from that level again, a quick shake picks the top level
+        // for its next climb; the smash itself still hits at the first level.
+        Assert.True(Play.Until(() => left.HighEnough, 5f));
+        Assert.True(Play.Until(() => !left.HighEnough, 5f));
+        Vector2 p = whompit.transform.position;
+        Host.SetPointer(p + new Vector2(0f, -0.4f));
+        Host.Step(Host.FrameLength);
+        Host.SetPointer(p);
+        Host.Step(Host.FrameLength);
+        Assert.Equal(WhompitFist.SmashLevel.LEVEL1, left.CurrentSmashLevel);
+        before = Health();
+        Assert.True(Play.Until(() => left.CurrentSmashLevel == WhompitFist.SmashLevel.LEVEL4, 5f));
+        Assert.Equal(firstLevelDamage, before - Health());
+        Commands.Run("release");
         Assert.Empty(Host.Errors);
     }
 }
