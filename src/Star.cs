@@ -177,9 +177,9 @@ public class Star : MonoBehaviour
         if(_ShouldCheckFreedom)
         {
             int iceCount = 0;
-            // The query radius follows the x scale, so a star with a flipped scale of -1 gives a
-            // negative radius.
-            Collider2D[] collisions = Physics2D.OverlapCircleAll(transform.position, _Collider.radius * transform.localScale.x);
+            // The query radius follows the size of the x scale, so a star flipped to a scale of -1
+            // still looks as far as an unflipped one.
+            Collider2D[] collisions = Physics2D.OverlapCircleAll(transform.position, _Collider.radius * Mathf.Abs(transform.localScale.x));
             for (int i = 0; i < collisions.Length; i++)
             {
                 if(collisions[i].GetComponent<IceSection>() != null)
