@@ -438,9 +438,8 @@ public class Whompit : MonoBehaviour
         if (!_IdleSequence.IsPlaying() && _ReturnToStartSequence == null)
         {
             DateTime now = DateTime.Now;
-            // Milliseconds is only the millisecond part of the TimeSpan (0 to 999), so a gap of
-            // 1.05 seconds reads as 50.
-            float timeBetween = (now - _TimeSinceLastDrag).Milliseconds;
+            // The whole gap in milliseconds, so a gap of 1.05 seconds reads as 1050.
+            float timeBetween = (float)(now - _TimeSinceLastDrag).TotalMilliseconds;
 
             Debug.Log("Time for flick: " + _MinTimeForFlick);
 
