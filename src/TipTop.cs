@@ -185,6 +185,7 @@ public class TipTop : MonoBehaviour
         {
             _WasKinematicOnPause = _Body.isKinematic;
             _VelocityOnPause = _Body.velocity;
+            _AngularVelocityOnPause = _Body.angularVelocity;
             _Body.isKinematic = true;
             _Body.velocity = Vector2.zero;
             _Body.angularVelocity = 0.0f;
@@ -205,7 +206,7 @@ public class TipTop : MonoBehaviour
         {
             _Body.isKinematic = _WasKinematicOnPause;
             _Body.velocity = _VelocityOnPause;
-            _Body.angularVelocity = 0.0f;
+            _Body.angularVelocity = _AngularVelocityOnPause;
         }
     }
 
@@ -626,7 +627,8 @@ public class TipTop : MonoBehaviour
     void CheckBoundaries()
     {
         // The clamps use 40 percent of the sprite half-width, so up to 60 percent of the piece may
-        // pass the screen edge. The bottom clamps to the top of the stack floor.
+        // pass the screen edge. The bottom clamps to the top of the stack floor, and the top edge
+        // to the top of the screen.
         if (transform.position.x - (_SpriteRenderer.sprite.bounds.extents.x * 0.4f * _SpriteRenderer.transform.localScale.x) < -Utilities.ScreenBoundX)
         {
             transform.position = new Vector3(-Utilities.ScreenBoundX + ((_SpriteRenderer.sprite.bounds.extents.x * 0.4f) * _SpriteRenderer.transform.localScale.x), transform.position.y, transform.position.z);
@@ -640,13 +642,14 @@ public class TipTop : MonoBehaviour
         {
             transform.position = new Vector3(transform.position.x, _Stack.StackFloor.transform.position.y + (_Stack.StackFloor.size.y * 0.5f) + ((_SpriteRenderer.sprite.bounds.extents.y * 0.4f) * _SpriteRenderer.transform.localScale.y), transform.position.z);
         }
-        else if (transform.position.y - (_SpriteRenderer.sprite.bounds.extents.y * _SpriteRenderer.transform.localScale.y) > Utilities.ScreenBoundY)
+        else if (transform.position.y + (_SpriteRenderer.sprite.bounds.extents.y * _SpriteRenderer.transform.localScale.y) > Utilities.ScreenBoundY)
         {
-            transform.position = new Vector3(transform.position.x, Utilities.ScreenBoundY + ((_SpriteRenderer.sprite.bounds.extents.y) * _SpriteRenderer.transform.localScale.y), transform.position.z);
+            transform.position = new Vector3(transform.position.x, Utilities.ScreenBoundY - ((_SpriteRenderer.sprite.bounds.extents.y) * _SpriteRenderer.transform.localScale.y), transform.position.z);
         }
     }
 
     Vector3 _VelocityOnPause = Vector3.zero;
+    float _AngularVelocityOnPause = 0.0f;
     bool _WasKinematicOnPause = false;
 
     [Header("SFX")]
