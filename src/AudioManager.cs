@@ -147,13 +147,13 @@ public class AudioManager : MonoBehaviour
         _MasterVolume = masterVol;
 
         //SFX
+        // Volumes scale by master over MAX_VOLUME, so sfx 0.5 with master 0.8 gives 0.4 on
+        // each SFX source.
+        _SFXVolume = sfxVol * (_MasterVolume / MAX_VOLUME);
         for(int i = 0; i < _SFXSoruces.Length; i++)
         {
-            // Volumes scale by master over MAX_VOLUME, so sfx 0.5 with master 0.8 gives 0.4 on
-            // each SFX source.
-            _SFXSoruces[i].volume = sfxVol * (_MasterVolume / MAX_VOLUME);
+            _SFXSoruces[i].volume = _SFXVolume;
         }
-        _SFXVolume = sfxVol * (_MasterVolume / MAX_VOLUME);
 
         //Music
         _MusicVolume = musicVol * (_MasterVolume / MAX_VOLUME);
