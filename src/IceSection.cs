@@ -17,10 +17,7 @@ public class IceSection : MonoBehaviour
     public event Drifted OnDrifted;
 
     public delegate void Reformed(IceSection section);
-    /// <summary>
-    /// Declared with the Drifted delegate type; it takes the same single IceSection argument.
-    /// </summary>
-    public event Drifted OnReformed;
+    public event Reformed OnReformed;
 
     [SerializeField]
     private int _MaxHits = 12;

@@ -33,7 +33,7 @@ public class MainMenuPhysics : MonoBehaviour
 
     public delegate void MovementStarted();
 
-    public event MovementStopped OnMovementStarted;
+    public event MovementStarted OnMovementStarted;
 
     public delegate void MovementStopped();
 

@@ -20,7 +20,7 @@ public class TipTopCharacter : MonoBehaviour
     public event WalkedIn OnWalkedIn;
 
     public delegate void WalkedOut();
-    public event WalkedIn OnWalkedOut;
+    public event WalkedOut OnWalkedOut;
 
     [SerializeField] Transform _StopSpot;
     [SerializeField] SpriteRenderer _Sprite;
