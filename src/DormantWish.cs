@@ -83,9 +83,8 @@ public class DormantWish : MonoBehaviour
         _MenuPhysics.OnMovementStarted += PhysicsStarted;
         _MenuPhysics.OnMovementStopped += PhysicsStopped;
 
-        // Counted as sleeping on creation and uncounted when woken in CheckWakeUp, so this tracks
-        // wishes still asleep.
-        _MenuPhysics.NumWishesActivated++;
+        // Uncounted again when woken in CheckWakeUp.
+        _MenuPhysics.NumDormantWishes++;
 
         _Body = GetComponent<Rigidbody2D>();
 
@@ -151,7 +150,7 @@ public class DormantWish : MonoBehaviour
             if (Input.GetMouseButton(0))
             {
                 touchPhase = true;
-                inputWorldPos = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                inputWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             }
 
             // When both are present the touch position replaces the mouse position.
@@ -160,7 +159,7 @@ public class DormantWish : MonoBehaviour
                 if (Input.GetTouch(0).phase == TouchPhase.Began)
                 {
                     touchPhase = true;
-                    inputWorldPos = (Vector2)Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+                    inputWorldPos = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
                 }
             }
 
@@ -170,7 +169,7 @@ public class DormantWish : MonoBehaviour
                 {
                     // Set before TransformWish so later frames cannot wake the same wish twice.
                     _Activated = true;
-                    _MenuPhysics.NumWishesActivated--;
+                    _MenuPhysics.NumDormantWishes--;
                     TransformWish();
 
                     Utilities.Vibrate(false);

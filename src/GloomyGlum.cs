@@ -57,24 +57,24 @@ public class GloomyGlum : MonoBehaviour
                 _ParticleRay[i].Play();
             }
 
-            var randomHeight = new Vector3(0f, Random.Range(Camera.main.transform.position.y + Utilities.ScreenBoundY - HalfSize.y * 4f, Camera.main.transform.position.y + Size.y * 4f), transform.position.z);
-            var p4 = new Vector3(-Utilities.ScreenBoundX * .5f, Random.Range(Camera.main.transform.position.y + Utilities.ScreenBoundY - HalfSize.y * 4f, Camera.main.transform.position.y), transform.position.z);
-            var p3 = new Vector3(Utilities.ScreenBoundX * .5f, Random.Range(Camera.main.transform.position.y + Utilities.ScreenBoundY - HalfSize.y * 4f, Camera.main.transform.position.y), transform.position.z);
-            var p1 = randomHeight;
-            p1.z = p3.z = p4.z = randomHeight.z = transform.position.z;
+            var p3 = new Vector3(0f, Random.Range(Camera.main.transform.position.y + Utilities.ScreenBoundY - HalfSize.y * 4f, Camera.main.transform.position.y + Size.y * 4f), transform.position.z);
+            var p1 = new Vector3(-Utilities.ScreenBoundX * .5f, Random.Range(Camera.main.transform.position.y + Utilities.ScreenBoundY - HalfSize.y * 4f, Camera.main.transform.position.y), transform.position.z);
+            var p2 = new Vector3(Utilities.ScreenBoundX * .5f, Random.Range(Camera.main.transform.position.y + Utilities.ScreenBoundY - HalfSize.y * 4f, Camera.main.transform.position.y), transform.position.z);
+            var p0 = p3;
+            p0.z = p2.z = p1.z = p3.z = transform.position.z;
 
             if (!firstSwoop)
             {
                 if (_FacingRight)
                 {
-                    p3.x *= -1f;
-                    p4.x *= -1f;
+                    p2.x *= -1f;
+                    p1.x *= -1f;
                     Flip();
                 }
                 // Start and end points are three sprite widths beyond the camera edges, so the
                 // figure enters and leaves out of sight.
-                p1.x = Camera.main.transform.position.x + Utilities.ScreenBoundX + Size.x * 3f;
-                randomHeight.x = Camera.main.transform.position.x - Utilities.ScreenBoundX - Size.x * 3f;
+                p0.x = Camera.main.transform.position.x + Utilities.ScreenBoundX + Size.x * 3f;
+                p3.x = Camera.main.transform.position.x - Utilities.ScreenBoundX - Size.x * 3f;
             }
             else
             {
@@ -82,8 +82,8 @@ public class GloomyGlum : MonoBehaviour
                 {
                     Flip();
                 }
-                randomHeight.x = Camera.main.transform.position.x + Utilities.ScreenBoundX + Size.x * 3f;
-                p1.x = Camera.main.transform.position.x - Utilities.ScreenBoundX - Size.x * 3f;
+                p3.x = Camera.main.transform.position.x + Utilities.ScreenBoundX + Size.x * 3f;
+                p0.x = Camera.main.transform.position.x - Utilities.ScreenBoundX - Size.x * 3f;
             }
 
             _SwoopInSequence = DOTween.Sequence();
@@ -93,7 +93,7 @@ public class GloomyGlum : MonoBehaviour
 
             for (int i = 0; i < _SwoopInPoints.Length; i++)
             {
-                _SwoopInPoints[i] = Utilities.CalculateBezierPoint((float)i / (float)(_SwoopInPoints.Length - 1), p1, p4, p3, randomHeight);
+                _SwoopInPoints[i] = Utilities.CalculateBezierPoint((float)i / (_SwoopInPoints.Length - 1), p0, p1, p2, p3);
 
                 if (i > 0)
                 {

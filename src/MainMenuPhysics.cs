@@ -39,7 +39,7 @@ public class MainMenuPhysics : MonoBehaviour
 
     public event MovementStopped OnMovementStopped;
 
-    public int NumWishesActivated { get; set; }
+    public int NumDormantWishes { get; set; }
 
     private void Awake()
     {
@@ -61,8 +61,8 @@ public class MainMenuPhysics : MonoBehaviour
         // near (0, -8).
         Physics2D.gravity = new Vector2(_GravityX * 8, _GravityY * 8);
 
-        // Motion tracking begins only after at least one wish has been activated.
-        if (NumWishesActivated > 0)
+        // Motion is tracked while at least one wish is still dormant.
+        if (NumDormantWishes > 0)
         {
             float currentGravity = Physics2D.gravity.magnitude;
 

@@ -171,11 +171,9 @@ public class SyzerGameManager : MonoBehaviour
 
                     float closeDist = 1.8f;
 
-                    // Despite the name this is a plain distance, not squared, so closeDist is in
-                    // world units.
-                    float distSqr = Vector2.Distance(_SnackPoint.transform.position, _YetiMouth.transform.position);
+                    float dist = Vector2.Distance(_SnackPoint.transform.position, _YetiMouth.transform.position);
 
-                    bool closeEnough = distSqr < closeDist;
+                    bool closeEnough = dist < closeDist;
 
                     // A snack that is being dragged or thrown back doesn't count, even when it is
                     // near the mouth.
@@ -209,7 +207,7 @@ public class SyzerGameManager : MonoBehaviour
             _ConditionChecked = true;
             //Check if the snack size = yeti request size
 
-            bool isCorrectSize = (_SnackScript.Size == _YetiScript.RequestSize) ? true : false;
+            bool isCorrectSize = _SnackScript.Size == _YetiScript.RequestSize;
 
             if (isCorrectSize)
             {

@@ -265,7 +265,7 @@ public class TipTop : MonoBehaviour
         // available.
         if (!_Stack.CanUseInactiveTipTop(out newTipTop))
         {
-            GameObject spawn = GameObject.Instantiate(gameObject) as GameObject;
+            GameObject spawn = GameObject.Instantiate(gameObject);
             spawn.transform.SetParent(transform.parent);
             newTipTop = spawn.GetComponent<TipTop>();
 
@@ -300,16 +300,16 @@ public class TipTop : MonoBehaviour
         newTipTop.transform.position = transform.position + (Vector3.up * (_SpriteRenderer.sprite.bounds.size.y * 0.5f));
         newTipTop.Reset();
 
-        float random2 = Random.Range(100.0f, 200.0f);
+        float forceX = Random.Range(100.0f, 200.0f);
 
         // A 40 percent chance to launch left instead of right. The horizontal force is 100 to 200
         // in size, the upward force 150 to 250.
         if (Random.Range(0, 10) > 5)
         {
-            random2 *= -1.0f;
+            forceX *= -1.0f;
         }
 
-        newTipTop.Body.AddForce(new Vector2(random2, Random.Range(150.0f, 250.0f)));
+        newTipTop.Body.AddForce(new Vector2(forceX, Random.Range(150.0f, 250.0f)));
         newTipTop.IsStacked = false;
 
         newTipTop.transform.localScale = Vector3.zero;

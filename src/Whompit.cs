@@ -62,7 +62,7 @@ public class Whompit : MonoBehaviour
     private bool _CheckedMove;
     private float _TimeToStopWhomp = 400f;
 
-    private DateTime _TimeSinceLastDrag;
+    private DateTime _LastDragTime;
     private float _DistBetweenDrag;
 
     private CameraSmashZoomEffect _CamZoomEffect;
@@ -234,7 +234,6 @@ public class Whompit : MonoBehaviour
             yield return 0f;
         }
 
-        _SmashLeft = null;
         _SmashLeft = _LeftFist.SmashFist();
         StartCoroutine(_SmashLeft);
 
@@ -243,7 +242,6 @@ public class Whompit : MonoBehaviour
             yield return 0f;
         }
 
-        _SmashRight = null;
         _SmashRight = _RightFist.SmashFist();
         StartCoroutine(_SmashRight);
 
@@ -251,7 +249,6 @@ public class Whompit : MonoBehaviour
         // unless StopAnimatingFists kills it first.
         if (!_BlockedInput)
         {
-            _AnimateFists = null;
             _AnimateFists = AnimateFists();
             Timing.RunCoroutine(_AnimateFists);
         }
@@ -439,7 +436,7 @@ public class Whompit : MonoBehaviour
         {
             DateTime now = DateTime.Now;
             // The whole gap in milliseconds, so a gap of 1.05 seconds reads as 1050.
-            float timeBetween = (float)(now - _TimeSinceLastDrag).TotalMilliseconds;
+            float timeBetween = (float)(now - _LastDragTime).TotalMilliseconds;
 
             Debug.Log("Time for flick: " + _MinTimeForFlick);
 
@@ -549,7 +546,7 @@ public class Whompit : MonoBehaviour
             _CheckedMove = false;
         }
 
-        _TimeSinceLastDrag = now;
+        _LastDragTime = now;
 
         // If this is the first time we're dragging Whompit
         if(!_StartedDrag && _TimeNotMoving < _TimeToStopWhomp)

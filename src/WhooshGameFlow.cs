@@ -10,8 +10,8 @@ public class WhooshGameFlow : MonoBehaviour {
 
 	#region Fields: Private
 
-	const int MAX_CLOUDS_PER_SIDE = 10;
-	const int MIN_CLOUDS_PER_SIDE = 20;
+	const int MAX_CLOUDS_PER_SIDE = 20;
+	const int MIN_CLOUDS_PER_SIDE = 10;
 
 	[SerializeField]
 	GameObject _DarkCloudPrefab;
@@ -191,13 +191,13 @@ public class WhooshGameFlow : MonoBehaviour {
 	}
 
 	void BringInClouds(List<WhooshClouds> list, WhooshClouds.Direction dir, float time) {
-		int rand = UnityEngine.Random.Range(MIN_CLOUDS_PER_SIDE, MAX_CLOUDS_PER_SIDE);
+		int rand = UnityEngine.Random.Range(MAX_CLOUDS_PER_SIDE, MIN_CLOUDS_PER_SIDE);
 		// Inactive clouds are reused before any are instantiated. For example, with 5 inactive and
 		// a roll of 12, 7 are spawned and 5 are reused.
 		int spawnLength = _InactiveClouds.Count < rand ? rand - _InactiveClouds.Count : 0;
 		int length = rand - spawnLength;
 		for(int i = 0; i < spawnLength; i++) {
-			GameObject go = Instantiate(_DarkCloudPrefab) as GameObject;
+			GameObject go = Instantiate(_DarkCloudPrefab);
 			WhooshClouds cloud = go.GetComponent<WhooshClouds>();
 			list.Add(cloud);
 			cloud.Reset(dir, WhooshClouds.Size.Big);
@@ -281,7 +281,7 @@ public class WhooshGameFlow : MonoBehaviour {
 		}
 		// Only generated clouds go back into the pool. Fixed clouds are reactivated directly each
 		// round.
-		if(isGenerated == true) {
+		if(isGenerated) {
 			_InactiveClouds.Add(cloud);
 			if(_LeftClouds.Contains(cloud))
 				_LeftClouds.Remove(cloud);
@@ -310,7 +310,7 @@ public class WhooshGameFlow : MonoBehaviour {
 		else {
 			// The remaining fraction drives the fade. For example, with 30 clouds and 10 blown, f
 			// is 0.667, so the overlay fades to 0.667 × 0.6 = 0.4.
-			float f = ((float)_TotalNumberOfClouds - (float)_NumberOfCloudsBlown) / _TotalNumberOfClouds;
+			float f = ((float)_TotalNumberOfClouds - _NumberOfCloudsBlown) / _TotalNumberOfClouds;
 			float a = f * _DarknessFadeAlpha;
 			_DarknessOverlay.DOFade(a, 1f);
 			for(int i = 0; i < _RenderersToFade.Length; i++)
