@@ -38,7 +38,7 @@ public class AudioManager : MonoBehaviour
                 // Just tack it onto a blank GameObject
                 GameObject go = new GameObject();
                 go.name = "Audio Manager";
-                go.gameObject.AddComponent<AudioManager>();
+                go.AddComponent<AudioManager>();
             }
             
             return _Instance;
@@ -108,9 +108,6 @@ public class AudioManager : MonoBehaviour
     {
         ////Init everything
         //Music Source
-        _MusicSourceOne = new AudioSource();
-        // AddComponent replaces the value assigned above; only the added component is attached to
-        // the GameObject and plays sound.
         _MusicSourceOne = gameObject.AddComponent<AudioSource>();
         _MusicSourceOne.playOnAwake = false;
         _MusicSourceOne.loop = true;
@@ -121,7 +118,6 @@ public class AudioManager : MonoBehaviour
 
 
         //Dialogue Source
-        _DialogueSource = new AudioSource();
         _DialogueSource = gameObject.AddComponent<AudioSource>();
         _DialogueQueue = new Queue<AudioClip>();
         _DialogueSource.playOnAwake = false;
@@ -200,9 +196,7 @@ public class AudioManager : MonoBehaviour
 
     public void PlaySFX(AudioClip clip, float startTime)
     {
-        float timeDuration = startTime;
-
-        timeDuration = Mathf.Clamp(timeDuration, 0.0f, clip.length);
+        float timeDuration = Mathf.Clamp(startTime, 0.0f, clip.length);
 
         AudioSource freeSource = GetFreeSource();
 
@@ -283,7 +277,7 @@ public class AudioManager : MonoBehaviour
         {
             // Clips are matched by name, so two different clips sharing a name count as the same
             // effect.
-            if(_SFXSoruces[i].clip != null && _SFXSoruces[i].clip.name == clip.name && _SFXSoruces[i].isPlaying == true)
+            if(_SFXSoruces[i].clip != null && _SFXSoruces[i].clip.name == clip.name && _SFXSoruces[i].isPlaying)
             {
                 isAlreadyPlaying = true;
                 break;
@@ -352,7 +346,7 @@ public class AudioManager : MonoBehaviour
         for(int i = 0; i < _SFXSoruces.Length; i++)
         {
             if(_SFXSoruces[i].clip != null && _SFXSoruces[i].clip.name == clip.name && 
-               _SFXSoruces[i].isPlaying == true)
+               _SFXSoruces[i].isPlaying)
             {
                 isPlaying = true;
                 break;
@@ -432,9 +426,8 @@ public class AudioManager : MonoBehaviour
 
     AudioSource GetFreeSource()
     {
-        // A pool entry replaces this value only when a source is free; the check against null
-        // controls when the loop stops.
-        AudioSource freeSource = new AudioSource();
+        // A pool entry replaces null only when a source is free, which ends the loop.
+        AudioSource freeSource = null;
 
         int i = 0;
 

@@ -72,7 +72,7 @@ public class BalloonPop : MonoBehaviour
                 //We need more Particles!
                 for(int i = 0; i < instantiateRange; ++i)
                 {
-                    GameObject newBalloon = GameObject.Instantiate(_BalloonPopPrefab, _BalloonsToPop[i].position + Vector3.up, Quaternion.identity) as GameObject;
+                    GameObject newBalloon = GameObject.Instantiate(_BalloonPopPrefab, _BalloonsToPop[i].position + Vector3.up, Quaternion.identity);
                     _BalloonPops.Add(newBalloon);
 
                     FadePop(newBalloon);

@@ -29,9 +29,6 @@ public class CameraMovement : MonoBehaviour {
 
 	#region Unity Callbacks
 
-	void Awake() {
-		Camera cam = GetComponent<Camera>();
-	}
 	void Update() {
 		if(_MovementX) {
 			// The target may drift within a dead zone of ScreenBoundX × ScrollFactor around the

@@ -114,7 +114,7 @@ public class CaveDweller : MonoBehaviour
     {
         if (_PopUpTween != null)
         {
-            _PopUpTween.Pause<Tween>();
+            _PopUpTween.Pause();
         }
     }
 
@@ -122,7 +122,7 @@ public class CaveDweller : MonoBehaviour
     {
         if (_PopUpTween != null)
         {
-            _PopUpTween.Play<Tween>();
+            _PopUpTween.Play();
         }
     }
 
@@ -348,7 +348,6 @@ public class CaveDweller : MonoBehaviour
             {
                 Flip();
             }
-            float target = Camera.main.transform.position.x + Utilities.ScreenBoundX + _BodySprite.bounds.size.x;
             // The tween reuses _Target from SetExit, so SetExit must be called before the exit or
             // _Target stays at zero after Reset.
             _ExitTween = transform.DOMoveX(_Target.x, 2f).OnComplete(FinishedExit);
@@ -400,17 +399,11 @@ public class CaveDweller : MonoBehaviour
         if (_EyesSprite != null)
         {
             _EyesSprite.sortingLayerID = _SortLayerWhenHiding;
-        }
-        if (_EyesSprite != null)
-        {
             _EyesSprite.sortingOrder = 0;
         }
         if (_EyelidsSprite != null)
         {
             _EyelidsSprite.sortingLayerID = _SortLayerWhenHiding;
-        }
-        if (_EyelidsSprite != null)
-        {
             _EyelidsSprite.sortingOrder = 0;
         }
     }

@@ -173,8 +173,7 @@ public class ScreenTransition : MonoBehaviour
         Camera cam = GetProperCamera();
 
         // Scales the overlay with the orthographic size; size 10 gives scale 2.
-        float newScale = cam.orthographicSize / DEFAULT_CAMERA_SIZE;
-        float scale = 1 * newScale;
+        float scale = cam.orthographicSize / DEFAULT_CAMERA_SIZE;
 
         this.transform.localScale = new Vector3(scale, scale, 1);
     }

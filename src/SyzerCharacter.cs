@@ -673,7 +673,7 @@ public class SyzerCharacter : MonoBehaviour
         _EyesClosed = true;
     }
 
-    [HeaderAttribute("SFX")]
+    [Header("SFX")]
     [SerializeField]
     private AudioClip _BeamSFX;
 

@@ -25,7 +25,7 @@ public class SyzerYeti : MonoBehaviour
         get { return _RequestSize; }
     }
 
-    [HeaderAttribute("SFX")]
+    [Header("SFX")]
     [SerializeField]
     private AudioClip _IncorrectSFX;
 

@@ -111,7 +111,6 @@ public class WhompitFist : MonoBehaviour
         // change the level.
         var smashLevel = _CurrentSmashLevel;
 
-        _BringFistBack = null;
         // The handle is kept so Reset can stop the climb partway.
         _BringFistBack = BringFistBack();
 

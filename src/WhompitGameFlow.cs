@@ -228,12 +228,10 @@ public class WhompitGameFlow : MonoBehaviour
 
     private IEnumerator<float> DropStars()
     {
-        var count = 0;
         // Waits until loading, pause, tutorial setup and the mid-game effect are all done before
         // any star appears.
         while (LoadToScene.IsLoading || TopHUD.IsPaused || !TopHUD.TutorialInit || _MidGameEffect.IsPlaying)
         {
-            count++;
             yield return 0f;
         }
 
