@@ -87,42 +87,42 @@ public class Elongy : MonoBehaviour {
         _Points.Clear();
 
         // The curve starts 0.03 below the right cheek.
-        var fromPoint = new Vector3(_RightCheek.localPosition.x, _RightCheek.localPosition.y + -0.03f, 0);
+        var fromPoint = new Vector3(_RightCheek.localPosition.x, _RightCheek.localPosition.y - 0.03f, 0);
         var toPoint = _Face.transform.localPosition;
         var distanceX = Mathf.Abs(fromPoint.x - toPoint.x);
         var distanceY = Mathf.Abs(fromPoint.y - toPoint.y);
 
         // Pulls the curve a quarter of the width out and the full height down. With cheek at (2,1)
         // and face at (0,0) the first control is (1.5,0).
-        var controlPoi = fromPoint - Vector3.right * (distanceX * 0.25f) - Vector3.up * distanceY;
-        var controlPoi2 = toPoint + Vector3.right * (distanceX * 0.25f);
+        var controlPoint = fromPoint - Vector3.right * (distanceX * 0.25f) - Vector3.up * distanceY;
+        var controlPoint2 = toPoint + Vector3.right * (distanceX * 0.25f);
 
 
 
         // set all the z to the original z
-        fromPoint.z = controlPoi.z = controlPoi2.z = toPoint.z = transform.position.z;
+        fromPoint.z = controlPoint.z = controlPoint2.z = toPoint.z = transform.position.z;
 
         for (int i = 0; i < _HalfMaxPoints; i++) {
             // t runs from 0 up to 4/5, never 1, so each half leaves out its end; the end of the
             // second half is added after the loop.
-            var point = Utilities.CalculateBezierPoint((float)i / _HalfMaxPoints, fromPoint, controlPoi, controlPoi2, toPoint);
+            var point = Utilities.CalculateBezierPoint((float)i / _HalfMaxPoints, fromPoint, controlPoint, controlPoint2, toPoint);
             _Points.Add(point);
         }
 
         fromPoint = _Face.transform.localPosition;
         // The curve ends 0.03 below the left cheek.
-        toPoint = new Vector3(_LeftCheek.localPosition.x, _LeftCheek.localPosition.y + -0.03f, 0);
+        toPoint = new Vector3(_LeftCheek.localPosition.x, _LeftCheek.localPosition.y - 0.03f, 0);
         distanceX = Mathf.Abs(fromPoint.x - toPoint.x);
         distanceY = Mathf.Abs(fromPoint.y - toPoint.y);
 
-        controlPoi = fromPoint - Vector3.right * (distanceX * 0.25f);
-        controlPoi2 = toPoint + Vector3.right * (distanceX * 0.25f) - Vector3.up * distanceY;
+        controlPoint = fromPoint - Vector3.right * (distanceX * 0.25f);
+        controlPoint2 = toPoint + Vector3.right * (distanceX * 0.25f) - Vector3.up * distanceY;
 
         // set all the z to the original z
-        fromPoint.z = controlPoi.z = controlPoi2.z = toPoint.z = transform.position.z;
+        fromPoint.z = controlPoint.z = controlPoint2.z = toPoint.z = transform.position.z;
 
         for (int i = 0; i < _HalfMaxPoints; i++) {
-            var point = Utilities.CalculateBezierPoint((float)i / _HalfMaxPoints, fromPoint, controlPoi, controlPoi2, toPoint);
+            var point = Utilities.CalculateBezierPoint((float)i / _HalfMaxPoints, fromPoint, controlPoint, controlPoint2, toPoint);
             _Points.Add(point);
         }
         _Points.Add(toPoint);
@@ -137,8 +137,8 @@ public class Elongy : MonoBehaviour {
     private void SimulateElastic() {
         _Points.Clear();
 
-        var rightPoint = new Vector3(_RightCheek.localPosition.x, _RightCheek.localPosition.y + -0.03f, 0);
-        var leftPoint = new Vector3(_LeftCheek.localPosition.x, _LeftCheek.localPosition.y + -0.03f, 0);
+        var rightPoint = new Vector3(_RightCheek.localPosition.x, _RightCheek.localPosition.y - 0.03f, 0);
+        var leftPoint = new Vector3(_LeftCheek.localPosition.x, _LeftCheek.localPosition.y - 0.03f, 0);
         var facePoint = _Face.transform.localPosition;
         facePoint.z = 0;
         _Points.Add(rightPoint);
