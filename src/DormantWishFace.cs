@@ -30,7 +30,7 @@ public class DormantWishFace : MonoBehaviour
         _FaceTimer = new Timer(GetRandomTime());
 
         // Start at a random offset so faces are not aligned.
-        transform.localPosition = SetRandomLocalPos();
+        transform.localPosition = GetRandomLocalPos();
         _canMove = true;
 
         _FaceScript.MouthTransition("Default");
@@ -48,10 +48,10 @@ public class DormantWishFace : MonoBehaviour
 
     private void MoveFace()
     {
-        transform.DOLocalMove(SetRandomLocalPos(), 0.3f).SetEase(Ease.OutSine);
+        transform.DOLocalMove(GetRandomLocalPos(), 0.3f).SetEase(Ease.OutSine);
     }
 
-    private Vector3 SetRandomLocalPos()
+    private Vector3 GetRandomLocalPos()
     {
         // Offset within a circle of radius 0.08 around the local origin, keeping the current
         // depth.

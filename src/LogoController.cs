@@ -18,7 +18,7 @@ public class LogoController : MonoBehaviour
 
     public void Activate()
     {
-        Vector3 rainbowEndPos = new Vector3(0, 0, 0);
+        Vector3 rainbowEndRotation = new Vector3(0, 0, 0);
         float rainbowTime = 0.6f;
         float delayTime = 0.2f;
         Ease rainbowEase = Ease.OutSine;
@@ -37,11 +37,11 @@ public class LogoController : MonoBehaviour
                     // every part has finished.
                     if (i == _Rainbow.Length - 1)
                     {
-                        _Rainbow[i].transform.DOLocalRotate(rainbowEndPos, rainbowTime).SetEase(rainbowEase).SetDelay(delayTime * i).OnComplete(() => _Done = true);
+                        _Rainbow[i].transform.DOLocalRotate(rainbowEndRotation, rainbowTime).SetEase(rainbowEase).SetDelay(delayTime * i).OnComplete(() => _Done = true);
                     }
                     else
                     {
-                        _Rainbow[i].transform.DOLocalRotate(rainbowEndPos, rainbowTime).SetEase(rainbowEase).SetDelay(delayTime * i);
+                        _Rainbow[i].transform.DOLocalRotate(rainbowEndRotation, rainbowTime).SetEase(rainbowEase).SetDelay(delayTime * i);
                     }
                 }
         });
