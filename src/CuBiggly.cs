@@ -130,17 +130,18 @@ public class CuBiggly : SquishyObject
 		if (other.CompareTag("Lightbulb"))
 		{
 			_CurrentLightbulb = other.GetComponent<Lightbulb>();
-		}
-		// A tap-driven move only notes the bulbs it meets and does not snap to them, so passing
-		// bulbs don't cut the move short.
-		if (!_IsAutoMoving && other.CompareTag("Lightbulb"))
-		{
-			// Ending the drag stops drag input from fighting the snap tween.
-			_MouseDown = false;
-			Vector3 newPos = transform.position;
-			newPos.x = other.transform.position.x;
 
-			transform.DOMove(newPos, 0.5f, false).SetEase(Ease.OutCubic);
+			// A tap-driven move only notes the bulbs it meets and does not snap to them, so passing
+			// bulbs don't cut the move short.
+			if (!_IsAutoMoving)
+			{
+				// Ending the drag stops drag input from fighting the snap tween.
+				_MouseDown = false;
+				Vector3 newPos = transform.position;
+				newPos.x = other.transform.position.x;
+
+				transform.DOMove(newPos, 0.5f, false).SetEase(Ease.OutCubic);
+			}
 		}
 	}
 	
